@@ -1,0 +1,1183 @@
+using SoldeVex.PriveBex.Data.Access;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using SoldeVex.PriveBex.Core.Application.Message;
+using SoldeVex.PriveBex.Core.Util;
+using SoldeVex.PriveBex.Data.Core;
+using SoldeVex.PriveBex.Data.Element;
+using SoldeVex.PriveBex.Core.Security;
+using SoldeVex.PriveBex.Business.PY;
+
+namespace SoldeVex.PriveBex.Business.Upload
+{
+
+    public class Upload
+    {
+        private static Upload instance = null;
+        public static Upload Instance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = new Upload();
+
+                return instance;
+            }
+        }
+        public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadBalance(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message, string CompanyID, string FiscalYearRun, string FiscalPeriodRun, string IsClearFirst)
+        {
+            var db = DatabaseFactory.Create();
+            ArrayList arrTemp = new ArrayList();
+            var upData = new Dictionary<string, object>();
+            var Udata = new Dictionary<string, object>();
+            var errImport = string.Empty;
+            string typeProcessError = string.Empty;
+            var result = new SolreraResult();
+            var rest = new UploadResult();
+            result.success = true;
+            var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
+            var rowNumber = 1;
+            UserData UserData = UserData.GetByToken(Token);
+            var message2 = new SolreraMessage();
+            var excelSeq = 1;
+            var totalRowError = 0;
+            var totalRowComplete = 0;
+            var totalRowWarning = 0;
+            string err = "";
+            string typeErrorAction = string.Empty;
+            try
+            {
+                var result1 = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
+                if (!string.IsNullOrWhiteSpace(errImport))
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
+                    throw (new Exception(errImport));
+                }
+                if (result1 == null)
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
+                }
+                else
+                {
+                    //cek perioda actived
+                    var listFilter = new List<WhereClause>();
+                    listFilter.Clear();
+                    listFilter.Add(new WhereClause() { FieldName = "FiscalPeriod", Operator = WhereClauseOperator.Equal, TargetValue = FiscalPeriodRun });
+                    listFilter.Add(new WhereClause() { FieldName = "FiscalYear", Operator = WhereClauseOperator.Equal, TargetValue = FiscalYearRun });
+                    listFilter.Add(new WhereClause() { FieldName = "CompanyID", Operator = WhereClauseOperator.Equal, TargetValue = CompanyID });
+                    var dtControlPeriod = db.GetData("PTRACCCONTROL", listFilter).ToList();
+                    if (dtControlPeriod.Count() > 0)
+                    {
+                        var statusPeriod = dtControlPeriod.FirstOrDefault()["Status"].ToString();
+                        if (statusPeriod != "C")
+                        {
+                            foreach (DataRow row in result1.Rows)
+                            {
+                                var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableName, row, upData, Udata);
+
+                                upData.Clear();
+                                errImport = "";
+                                var dt = new SolreraDataTable(db, tableName);
+                                var coloumns = dt.FieldStructure = db.GetTableStructure(tableName).ToList();
+                                var catalog = db.GetTableCatalog(tableName).FirstOrDefault();
+                                var keys = db.GetTableKey(tableName).ToList();
+                                var identities = db.GetTableIndentity(tableName).ToList();
+                                var lists = new List<Dictionary<string, object>>();
+                                var upDataFirst = upDataAll.FirstOrDefault();
+                                upDataFirst["FiscalYear"] = FiscalYearRun;
+                                upDataFirst["FiscalPeriod"] = FiscalPeriodRun;
+                                upDataFirst["StartDate"] = effDate;
+                                upDataFirst["EndDate"] = "99991231";
+
+                                lists.Add(upDataFirst);
+
+                                SoldeVex.PriveBex.Data.Element.UploadData.Instance.CekStandardValidasi(false, upDataFirst, coloumns, UserData, tableName, db, ref errImport,ref typeProcessError);
+
+                                if (string.IsNullOrEmpty(errImport))
+                                {
+                                    if (IsClearFirst == "1")
+                                    {
+                                        //delete data table
+                                        var listFilter2 = new List<WhereClause>();
+                                        listFilter2.Clear();
+                                        listFilter2.Add(new WhereClause() { FieldName = "CompanyID", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["CompanyID"].ToString() });
+                                        listFilter2.Add(new WhereClause() { FieldName = "FiscalPeriod", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["FiscalPeriod"].ToString() });
+                                        listFilter2.Add(new WhereClause() { FieldName = "FiscalYear", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["FiscalYear"].ToString() });
+                                        listFilter2.Add(new WhereClause() { FieldName = "GlAccount", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["GlAccount"].ToString() });
+                                        listFilter2.Add(new WhereClause() { FieldName = "CostCenter", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["CostCenter"].ToString() });
+                                        var dtBalance = db.GetData("PTRFICOMPACCBALANCE", listFilter2).ToList();
+                                        var DelKey1 = new SolreraDataTable(db, "PTRFICOMPACCBALANCE");
+                                        DelKey1.FieldStructure = db.GetTableStructure("PTRFICOMPACCBALANCE").ToList();
+                                        if (dtBalance.Count() > 0)
+                                        {
+                                            DelKey1.DeleteDataRows = dtBalance.ToList();
+                                            DelKey1.SaveNonCommit(Token);
+                                        }
+                                    }
+                                    
+                                    if (!simulate)
+                                    {
+
+                                        SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, lists, ActionSave.Save, forceAction, simulate, Token, ref message);
+                                        
+                                    }
+
+                                    if (!string.IsNullOrWhiteSpace(message.text))
+                                    {
+                                        var tempRowErr = new
+                                        {
+                                            RecordKe = rowNumber,
+                                            COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
+                                            COLUM2_COST_CENTER = "",
+                                            STATUS = "Error",
+                                            remarkMessageID = message.id,
+                                            textError = message.text
+                                        };
+                                        totalRowError++;
+
+                                        arrTemp.Add(tempRowErr);
+                                        message.id = null;
+                                        message.text = null;
+                                    }
+                                    else
+                                    {
+                                        var tempRowErr = new
+                                        {
+                                            RecordKe = rowNumber,
+                                            COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
+                                            COLUM2_COST_CENTER = "",
+                                            STATUS = "Success",
+                                            remarkMessageID = "",
+                                            textError = ""
+                                        };
+                                        totalRowComplete++;
+
+                                        arrTemp.Add(tempRowErr);
+                                    }
+
+                                }
+                                else
+                                {
+
+                                    var tempRowErr = new
+                                    {
+                                        RecordKe = rowNumber,
+                                        COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
+                                        COLUM2_COST_CENTER = "",
+                                        STATUS = "Error",
+                                        remarkMessageID = typeProcessError,
+                                        textError = errImport
+                                    };
+                                    totalRowError++;
+
+                                    arrTemp.Add(tempRowErr);
+                                    message.id = null;
+                                    message.text = null;
+                                }
+
+
+                            }
+                        }
+                        else
+                        {
+                            err = "Can't insert data because period control is closing!";
+                            typeErrorAction = "UPLOADSTATUS";
+                            throw (new Exception(err));
+                        }
+                        
+                    }
+                    else
+                    {
+                        err = "Can't insert data because there is not this period or this company id!";
+                        typeErrorAction = "UPLOADSTATUSPERIOD";
+                        throw (new Exception(err));
+                    }
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                if (err == "")
+                {
+                    err = ex.Message;
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, err);
+                }
+                else
+                {
+                    message = GetMessage.GetMessageWithParam(typeErrorAction, UserData.LangId, err);
+                }
+            }
+            rest.data = arrTemp;
+            rest.totalError = totalRowError;
+            rest.totalSucces = totalRowComplete;
+            rest.totalWarning = totalRowWarning;
+            rest.message = message;
+            return rest;
+
+        }
+
+        public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadJurnal(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message, string CompanyID, string FiscalYearRun, string FiscalPeriodRun)
+        {
+            var db = DatabaseFactory.Create();
+            ArrayList arrTemp = new ArrayList();
+            var errImport = string.Empty;
+            var result = new SolreraResult();
+            var rest = new UploadResult();
+            result.success = true;
+            var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
+            var rowNumber = 1;
+            UserData UserData = UserData.GetByToken(Token);
+            string err = "";
+            var message2 = new SolreraMessage();
+            var totalRowError = 0;
+            var totalRowComplete = 0;
+            var totalRowWarning = 0;
+            string msgid = "";
+            string typeErrorAction = string.Empty;
+            var errValidation = string.Empty;
+            var typeErrorProcessShow = string.Empty;
+            var errDetail = string.Empty;
+            try
+            {
+                var result1 = GetData.Instance.GetAllDataFromExcel(tmpFilePath, ref errImport);
+                if (!string.IsNullOrWhiteSpace(errImport))
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
+                    throw (new Exception(errImport));
+                }
+                if (result1 == null)
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
+                }
+                else
+                {
+                    //cek perioda actived
+                    var listFilter = new List<WhereClause>();
+                    listFilter.Clear();
+                    if (FiscalPeriodRun != "" && FiscalPeriodRun != "")
+                    {
+                        listFilter.Add(new WhereClause() { FieldName = "FiscalPeriod", Operator = WhereClauseOperator.Equal, TargetValue = FiscalPeriodRun });
+                        listFilter.Add(new WhereClause() { FieldName = "FiscalYear", Operator = WhereClauseOperator.Equal, TargetValue = FiscalYearRun });
+                    }
+                    listFilter.Add(new WhereClause() { FieldName = "CompanyID", Operator = WhereClauseOperator.Equal, TargetValue = CompanyID });
+                    var dtControlPeriod = db.GetData("PTRACCCONTROL", listFilter).ToList();
+                    if (dtControlPeriod.Count() > 0)
+                    {
+                        var rowJurnalHeader = 0;
+                        var lastDocNo = 0;
+                        foreach (DataRow row in result1[0].Rows)
+                        {
+                            if (row["DocNo"].ToString() != "")
+                            {
+                                lastDocNo = Convert.ToInt32(row["DocNo"].ToString());
+                            }
+                            rowJurnalHeader = rowJurnalHeader + 1;
+                        }
+                        if (rowJurnalHeader > 250 || lastDocNo > 250)
+                        {
+                            errImport = "Can't insert data because period control is closing!";
+                            typeErrorAction = "UPLOADMAXROW";
+                            throw (new Exception(errImport));
+                        }
+                        for (var i = 0; i <= lastDocNo; i++)
+                        {
+                            errImport = string.Empty;
+                            err = string.Empty;
+                            var errCompCurr = string.Empty;
+                            errDetail = string.Empty;
+                            var listFilterDy = new List<WhereClause>();
+                            var docnoHeader = 0;
+                            var docType = string.Empty;
+                            var nameTabl = string.Empty;
+                            var UploadDataResult = new List<Dictionary<string, object>>();
+                            var tableNameJurnalHeader = result1[1].TableName.ToString();
+                            decimal Sum1 = 0;
+                            decimal Sum2 = 0;
+                            decimal Sum3 = 0;
+                            decimal Sum4 = 0;
+
+                            foreach (DataRow row in result1[1].Rows)
+                            {
+                                if (row["DocNo"].ToString() != "")
+                                {
+                                    docnoHeader = Convert.ToInt32(row["DocNo"].ToString());
+                                    if (docnoHeader == i)
+                                    {
+                                        var upData = new Dictionary<string, object>();
+                                        var Udata = new Dictionary<string, object>();
+                                        var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableNameJurnalHeader, row, upData, Udata);
+                                        upData.Clear();
+                                        var dt = new SolreraDataTable(db, tableNameJurnalHeader);
+                                        var coloumns = dt.FieldStructure = db.GetTableStructure(tableNameJurnalHeader).ToList();
+                                        var catalog = db.GetTableCatalog(tableNameJurnalHeader).FirstOrDefault();
+                                        var keys = db.GetTableKey(tableNameJurnalHeader).ToList();
+                                        var identities = db.GetTableIndentity(tableNameJurnalHeader).ToList();
+                                        var upDataFirst = upDataAll.FirstOrDefault();
+                                        CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, tableNameJurnalHeader, db, ref errValidation, ref msgid);
+
+                                        //cek validasi upload item
+                                        if (string.IsNullOrEmpty(errValidation))
+                                        {
+                                            foreach (var itemUpload in upDataAll)
+                                            {
+                                                var UploadData = itemUpload;
+                                                UploadData["DocNo"] = "";
+                                                UploadData["FlagCrud"] = "I";
+                                                var objUploadData = new Dictionary<string, object>();
+                                                objUploadData.Add(tableNameJurnalHeader, UploadData);
+                                                UploadDataResult.Add(objUploadData);
+                                                Sum1 = Convert.ToDecimal(Sum1) + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
+                                                Sum2 = Convert.ToDecimal(Sum2) + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
+                                                Sum3 = Convert.ToDecimal(Sum3) + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
+                                                Sum4 = Convert.ToDecimal(Sum4) + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
+
+                                                nameTabl = result1[0].TableName.ToString();
+                                                foreach (DataRow row1 in result1[0].Rows)
+                                                {
+                                                    if (row1["DocNo"].ToString() != "")
+                                                    {
+                                                        docnoHeader = Convert.ToInt32(row1["DocNo"].ToString());
+                                                        if (docnoHeader == i)
+                                                        {
+                                                            if (row1["FiscalYear"].ToString() + row1["FiscalPeriod"].ToString() != itemUpload["FiscalYear"].ToString() + itemUpload["FiscalPeriod"].ToString())
+                                                            {
+                                                                err = "Field FicalPeriod - FiscalYear Header doesn't match with FicalPeriod - FiscalYear Item";
+                                                            }
+                                                            else if (row1["CompanyID"].ToString() != itemUpload["CompanyID"].ToString())
+                                                            {
+                                                                err = "Field CompanyID Header doesn't match with CompanyID Item";
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else
+                                        {
+                                            errImport = errValidation;
+                                            errDetail = tableNameJurnalHeader + " - " + errValidation;
+                                        }
+
+                                    }
+                                }
+                            }
+                            if (Sum2.ToString() != Sum1.ToString())
+                            {
+                                err = "Debet Amount and Credit Amount is not balance";
+                            }
+                            if (Sum4.ToString() != Sum3.ToString())
+                            {
+                                errCompCurr = "Debet Amount Company Currency and Credit Amount Company Currency is not balance";
+                            }
+                            if (string.IsNullOrEmpty(errImport))
+                            {
+                                typeErrorProcessShow = string.Empty;
+                                nameTabl = result1[0].TableName;
+                                foreach (DataRow row in result1[0].Rows)
+                                {
+                                    if (row["DocNo"].ToString() != "")
+                                    {
+                                        docnoHeader = Convert.ToInt32(row["DocNo"].ToString());
+                                        docType = row["DocType"].ToString();
+                                        if (docnoHeader == i)
+                                        {
+                                            var upData = new Dictionary<string, object>();
+                                            var Udata = new Dictionary<string, object>();
+                                            var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(nameTabl, row, upData, Udata);
+                                            upData.Clear();
+                                            var dt = new SolreraDataTable(db, nameTabl);
+                                            var coloumns = dt.FieldStructure = db.GetTableStructure(nameTabl).ToList();
+                                            var catalog = db.GetTableCatalog(nameTabl).FirstOrDefault();
+                                            var keys = db.GetTableKey(nameTabl).ToList();
+                                            var identities = db.GetTableIndentity(nameTabl).ToList();
+                                            var upDataFirst = upDataAll.FirstOrDefault();
+                                            CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, nameTabl, db, ref errValidation, ref msgid);
+                                            if (string.IsNullOrEmpty(errValidation) && string.IsNullOrEmpty(err) && string.IsNullOrEmpty(errCompCurr))
+                                            {
+                                                //cek validasi validasi 201505
+                                                if (upDataFirst["FiscalYear"].ToString() + upDataFirst["FiscalPeriod"].ToString() != upDataFirst["PostingDate"].ToString().Substring(0, 6))
+                                                {
+                                                    err = tableName + " - Field PostingDate doesn't match with field FiscalYear - FiscalPeriod";
+                                                }
+                                                else if (upDataFirst["FiscalPeriod"].ToString() + "-" + upDataFirst["FiscalYear"].ToString() != upDataFirst["FiscalPeriodYear"].ToString())
+                                                {
+                                                    err = tableName + " - Field FiscalPeriodYear doesn't match with field FiscalYear - FiscalPeriod";
+                                                }
+                                                else if (upDataFirst["PostingDate"].ToString().Substring(0, 6) != upDataFirst["FiscalPeriodYear"].ToString().Substring(3, 4) + upDataFirst["FiscalPeriodYear"].ToString().Substring(0, 2))
+                                                {
+                                                    err = tableName + " - Field PostingDate doesn't match with field FiscalPeriodYear";
+                                                }
+                                                else
+                                                {
+                                                    var listCompId = new List<WhereClause>();
+                                                    listCompId.Clear();
+                                                    listCompId.Add(new WhereClause() { FieldName = "FiscalPeriod", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["FiscalPeriod"].ToString() });
+                                                    listCompId.Add(new WhereClause() { FieldName = "FiscalYear", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["FiscalYear"].ToString() });
+                                                    listCompId.Add(new WhereClause() { FieldName = "CompanyID", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["CompanyID"].ToString() });
+                                                    var dtControlPeriodCompId = db.GetData("PTRACCCONTROL", listCompId).ToList();
+                                                    if (upDataFirst["DocStatus"].ToString() == "9")
+                                                    {
+                                                        if (dtControlPeriodCompId.Count() > 0)
+                                                        {
+                                                            if (dtControlPeriodCompId.FirstOrDefault()["Status"].ToString() == "C")
+                                                            {
+                                                                err = tableName + " - Can't insert data because period control is Closing";
+                                                            }
+                                                            else if (dtControlPeriodCompId.FirstOrDefault()["Status"].ToString() == "C1")
+                                                            {
+                                                                err = tableName + " - Can't insert data because period control is Check";
+                                                            }
+                                                            else
+                                                            {
+                                                                if (!simulate)
+                                                                {
+                                                                    var acRes = new SoldeVex.PriveBex.Business.Finance.SysCore();
+                                                                    var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                                                                    string keyValue = "";
+                                                                    acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
+                                                                }
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            err = tableName + " - Can't insert data because there isn't this period or this company id & document status is Post";
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        var listCompId1 = new List<WhereClause>();
+                                                        listCompId1.Clear();
+                                                        listCompId1.Add(new WhereClause() { FieldName = "CompanyID", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["CompanyID"].ToString() });
+                                                        var dtControlPeriodCompId1 = db.GetData("PTRACCCONTROL", listCompId1).ToList();
+                                                        if (dtControlPeriodCompId1.Count() > 0)
+                                                        {
+                                                            var oldPeriod = Convert.ToDecimal(dtControlPeriodCompId1.FirstOrDefault()["FiscalYear"].ToString() + dtControlPeriodCompId1.FirstOrDefault()["FiscalPeriod"].ToString());
+                                                            var newPeriod = Convert.ToDecimal(upDataFirst["FiscalYear"].ToString() + upDataFirst["FiscalPeriod"].ToString());
+                                                            if (newPeriod >= oldPeriod)
+                                                            {
+
+                                                                if (!simulate)
+                                                                {
+                                                                    var acRes = new SoldeVex.PriveBex.Business.Finance.SysCore();
+                                                                    var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                                                                    string keyValue = "";
+                                                                    acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
+                                                                }
+                                                            }
+                                                            else
+                                                            {
+                                                                err = tableName + " - Can't insert data because the data period can't be smaller than the control period";
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            err = tableName + " - Can't insert data because there isn't this company id";
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            else
+                                            {
+                                                errImport = errValidation;
+                                                typeErrorProcessShow = tableName + " - " + errValidation;
+                                            }
+                                        }
+                                    }
+                                }
+
+                            }
+
+                            if (string.IsNullOrEmpty(errImport))
+                            {
+                                if (string.IsNullOrEmpty(errCompCurr) && err != "")
+                                {
+                                    var tempRowErr = new
+                                    {
+                                        RecordKe = rowNumber,
+                                        COLUM1_GL_ACCOUNT = i,
+                                        COLUM2_COST_CENTER = "",
+                                        STATUS = "Error",
+                                        remarkMessageID = msgid,
+                                        textError = err
+                                    };
+                                    totalRowError++;
+
+                                    arrTemp.Add(tempRowErr);
+                                    message.id = null;
+                                    message.text = null;
+                                }
+                                else if (string.IsNullOrEmpty(err) && errCompCurr != "")
+                                {
+                                    var tempRowErr = new
+                                    {
+                                        RecordKe = rowNumber,
+                                        COLUM1_GL_ACCOUNT = i,
+                                        COLUM2_COST_CENTER = "",
+                                        STATUS = "Error",
+                                        remarkMessageID = msgid,
+                                        textError = errCompCurr
+                                    };
+                                    totalRowError++;
+
+                                    arrTemp.Add(tempRowErr);
+                                    message.id = null;
+                                    message.text = null;
+                                }
+                                else if (errCompCurr != "" && err != "")
+                                {
+                                    var tempRowErr = new
+                                    {
+                                        RecordKe = rowNumber,
+                                        COLUM1_GL_ACCOUNT = i,
+                                        COLUM2_COST_CENTER = "",
+                                        STATUS = "Error",
+                                        remarkMessageID = msgid,
+                                        textError = err + " & " + errCompCurr
+                                    };
+                                    totalRowError++;
+                                    arrTemp.Add(tempRowErr);
+                                    message.id = null;
+                                    message.text = null;
+                                }
+                                else
+                                {
+                                    var tempRowErr = new
+                                    {
+                                        RecordKe = rowNumber,
+                                        COLUM1_GL_ACCOUNT = i,
+                                        COLUM2_COST_CENTER = "",
+                                        STATUS = "Success",
+                                        remarkMessageID = "",
+                                        textError = ""
+                                    };
+                                    totalRowComplete++;
+                                    arrTemp.Add(tempRowErr);
+                                }
+                            }
+                            else
+                            {
+                                var typeErrorProcessER = string.Empty;
+                                if (string.IsNullOrEmpty(typeErrorProcessShow) && errDetail != "")
+                                {
+                                    typeErrorProcessER = errDetail;
+                                }
+                                else if (string.IsNullOrEmpty(errDetail) && typeErrorProcessShow != "")
+                                {
+                                    if (err != "" && errCompCurr != "")
+                                    {
+                                        typeErrorProcessER = typeErrorProcessShow + " & " + err + " & " + errCompCurr;
+                                    }
+                                    else if (string.IsNullOrEmpty(err) && errCompCurr != "")
+                                    {
+                                        typeErrorProcessER = typeErrorProcessShow + " & " + errCompCurr;
+                                    }
+                                    else if (string.IsNullOrEmpty(errCompCurr) && err != "")
+                                    {
+                                        typeErrorProcessER = typeErrorProcessShow + " & " + err;
+                                    }
+                                    else
+                                    {
+                                        typeErrorProcessER = typeErrorProcessShow;
+                                    }
+                                }
+                                else
+                                {
+                                    typeErrorProcessER = typeErrorProcessShow + " & " + errDetail;
+                                }
+
+                                var tempRowErr = new
+                                {
+                                    RecordKe = rowNumber,
+                                    COLUM1_GL_ACCOUNT = i,
+                                    COLUM2_COST_CENTER = "",
+                                    STATUS = "Error",
+                                    remarkMessageID = msgid,
+                                    textError = typeErrorProcessER
+                                };
+                                totalRowError++;
+
+                                arrTemp.Add(tempRowErr);
+                                message.id = null;
+                                message.text = null;
+                            }
+
+                        }
+                    }
+                    else
+                    {
+                        errImport = "Can't insert data because there is not this period or this company id!";
+                        typeErrorAction = "UPLOADSTATUSPERIOD";
+                        throw (new Exception(errImport));
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                if (errImport == "")
+                {
+                    errImport = ex.Message;
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
+                }
+                else
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
+                }
+            }
+            rest.data = arrTemp;
+            rest.totalError = totalRowError;
+            rest.totalSucces = totalRowComplete;
+            rest.totalWarning = totalRowWarning;
+            rest.message = message;
+            return rest;
+
+        }
+        public void CekStandardValidasiUploadJurnal(bool WithAuth, Dictionary<string, object> DataUpload, List<TableStructure> coloumns, UserData UserData, string TableName, IDatabase db, ref string err, ref string msgid)
+        {
+            var rslt = false;
+            msgid = "";
+            string withAuth = "";
+            err = "";
+            try
+            {
+                foreach (var item in coloumns)
+                {
+
+                    if (!rslt)
+                    {
+                        var fs = item.FieldName;
+                        if (DataUpload.ContainsKey(item.FieldName))
+                        {
+
+                            var valueFieldData = DataUpload[fs].ToString();
+                            string formatRef = item.FormatRef;
+                            if (item.IsPrimaryKey || !item.AllowNull || item.IsRequired)
+                            {
+                                if (valueFieldData == "" && item.FieldName != "CreateBy" && item.FieldName != "CreateDate" && item.FieldName != "ChangeBy" && item.FieldName != "ChangeDate")
+                                {
+                                    msgid = "MDVAL23";
+                                    var rs4 = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
+                                    err = rs4.text.ToString();
+                                    rslt = true;
+                                    break;
+                                }
+                            }
+                            if (formatRef == "date" && !string.IsNullOrEmpty(valueFieldData))
+                            {
+                                if (valueFieldData.Length != 8)
+                                { //'MDDATE'
+                                    var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                    err = rs4.text.ToString();
+                                    msgid = "MDDATE";
+                                    break;
+                                }
+                                else
+                                {
+                                    int isDecDate = 0;
+                                    int.TryParse(valueFieldData, out isDecDate);
+                                    if (isDecDate == 0)
+                                    { //'MDDATE'
+                                        var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                        err = rs4.text.ToString();
+                                        msgid = "MDDATE";
+                                        break;
+                                    }
+                                    else
+                                    {
+                                        int year = 0;
+                                        int.TryParse(valueFieldData.Substring(0, 4), out year);
+                                        int month = 0;
+                                        int.TryParse(valueFieldData.Substring(4, 2), out month);
+                                        if (month > 12)
+                                        { //'MDDATE'
+                                            var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                            err = rs4.text.ToString();
+                                            msgid = "MDDATE";
+                                            break;
+                                        }
+                                        else
+                                        {
+                                            int day = 0;
+                                            int.TryParse(valueFieldData.Substring(6, 2), out day);
+                                            if (day <= 31)
+                                            {
+                                                if (month == 2)
+                                                {
+                                                    if (day > 29)
+                                                    { //'MDDATE'
+                                                        var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                        err = rs4.text.ToString();
+                                                        msgid = "MDDATE";
+                                                        break;
+                                                    }
+                                                }
+                                            }
+                                            else
+                                            { //'MDDATE'
+                                                var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                err = rs4.text.ToString();
+                                                msgid = "MDDATE";
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            else if (formatRef == "amount" && !string.IsNullOrEmpty(valueFieldData))
+                            {
+                                float AmountCek = 0;
+
+                                float.TryParse(valueFieldData, out AmountCek);
+
+                                if ((valueFieldData).Length > item.Length)
+                                {//'MDCKLENGTH' ckecklengthcolom
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = rs4.text.ToString();
+                                    break;
+                                }
+                            }
+                            else if (formatRef == "amountencrypt" && !string.IsNullOrEmpty(valueFieldData))
+                            {
+                                float AmountCek = 0;
+                                float.TryParse(valueFieldData, out AmountCek);
+                                if (AmountCek == 0)
+                                {//'MDCKFORMAT'
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2000");
+                                    err = rs4.text.ToString();
+                                    msgid = "MDCKFORMAT";
+                                    break;
+                                }
+                                if ((valueFieldData).Length > item.Length)
+                                {//'MDCKLENGTH' ckecklengthcolom
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = rs4.text.ToString();
+                                    msgid = "MDCKFORMAT";
+                                    break;
+                                }
+                            }
+                            else if (formatRef == "time" && !string.IsNullOrEmpty(valueFieldData))
+                            {
+                                int TimeCek = 0;
+                                int.TryParse(valueFieldData, out TimeCek);
+                                if (TimeCek == 0)
+                                {//'MDCKFORMAT'
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2359");
+                                    err = rs4.text.ToString();
+                                    msgid = "MDCKFORMAT";
+                                    break;
+                                }
+                                if ((valueFieldData).Length > item.Length)
+                                {//'MDCKLENGTH' ckecklengthcolom
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = rs4.text.ToString();
+                                    msgid = "MDCKLENGTH";
+                                    break;
+                                }
+                            }
+                            else
+                            {
+                                if ((valueFieldData).Length > item.Length)
+                                {//'MDCKLENGTH' ckecklengthcolom
+                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = rs4.text.ToString();
+                                    msgid = "MDCKLENGTH";
+                                    break;
+                                }
+                                else if (item.FieldName == "EmployeeID" && WithAuth)
+                                {
+                                    string ModuleType = "";
+                                    var listFilter = new List<WhereClause>();
+                                    listFilter.Clear();
+                                    listFilter.Add(new WhereClause() { FieldName = "TableName", Operator = WhereClauseOperator.Equal, TargetValue = TableName });
+                                    ModuleType = db.GetData("PCMEPMDLIST", listFilter).FirstOrDefault()["ModuleType"].ToString();
+                                    listFilter.Clear();
+                                    listFilter.Add(new WhereClause() { FieldName = "Parameter", Operator = WhereClauseOperator.Equal, TargetValue = "PHRPA_IMPORT_MODULE" });
+                                    listFilter.Add(new WhereClause() { FieldName = "Module", Operator = WhereClauseOperator.Equal, TargetValue = ModuleType });
+                                    var tbl = db.GetData("PCMEPGENPARAM", listFilter);
+                                    if (tbl.Count() > 0)
+                                    {
+                                        withAuth = tbl.FirstOrDefault()["Value1"].ToString();
+                                    }
+
+                                    if (withAuth != "")
+                                    {
+                                        var rs5 = new SoldeVex.PriveBex.Business.AuthorizationObject.AuthObject();
+                                        var ems = rs5.ListEmpIDAuth(withAuth, UserData.Token);
+                                        if (ems.Count() == 0)
+                                        {//CONTINUE
+                                        }
+                                        else
+                                        {
+                                            var empID = ems.FirstOrDefault()["EmployeeID"].ToString().Replace(" ", "");
+
+                                            if (!empID.Contains(valueFieldData))
+                                            {//'MDCKAUTHORIZATION'
+                                                var rs4 = GetMessage.GetMessageWithParam("MDCKAUTHORIZATION", UserData.LangId, item.FieldName + "$" + valueFieldData);
+                                                err = rs4.text.ToString();
+                                                msgid = "MDCKAUTHORIZATION";
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+
+                            if (valueFieldData != "")
+                            {
+                                var listFilter1 = new List<WhereClause>();
+                                listFilter1.Add(new WhereClause() { FieldName = "TableName", Operator = WhereClauseOperator.Equal, TargetValue = TableName });
+                                listFilter1.Add(new WhereClause() { FieldName = "FieldName", Operator = WhereClauseOperator.Equal, TargetValue = item.FieldName });
+                                var sDataTableField = db.GetData("SDATATABLEFIELD", listFilter1);
+                                if (sDataTableField.Count() > 0)
+                                {
+                                    var cekFixedData = sDataTableField.FirstOrDefault();
+                                    string FixedValue = cekFixedData["FixedValue"].ToString();
+                                    if (!string.IsNullOrEmpty(FixedValue))
+                                    {
+                                        if (!FixedValue.Contains(valueFieldData + "="))
+                                        {
+                                            var rs4 = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.FieldName);
+                                            msgid = "MDCKCOMBO";
+                                            err = rs4.text.ToString();
+                                            rslt = true;
+                                            break;
+                                        }
+                                    }
+                                }
+                                if (!string.IsNullOrEmpty(item.TableRef))
+                                {
+                                    var sDataTableStruc = db.GetTableStructure(item.TableRef).ToList();
+                                    var Tid = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
+                                    if (Tid.Count() > 0)
+                                    {
+                                        var cek_key_of_data = Tid.FirstOrDefault().FieldName;
+                                        IEnumerable<Dictionary<string, string>> CheckValue = new List<Dictionary<string, string>>();
+                                        var storeTable = item.TableRef;
+                                        listFilter1.Clear();
+                                        listFilter1.Add(new WhereClause() { FieldName = "TableName", Operator = WhereClauseOperator.Equal, TargetValue = item.TableRef });
+                                        var sDataTable = db.GetData("SDATATABLE", listFilter1).FirstOrDefault();
+                                        if (sDataTable["TableType"].ToString() != "01")
+                                        {
+                                            listFilter1.Clear();
+                                            listFilter1.Add(new WhereClause() { FieldName = "DataSourceName", Operator = WhereClauseOperator.Equal, TargetValue = sDataTable["StoreTable"].ToString() });
+                                            var sDataSource = db.GetData("SDATASOURCE", listFilter1);
+                                            if (sDataSource.Count() > 0)
+                                            {
+                                                if (sDataSource.FirstOrDefault()["TableName"].ToString() != "")
+                                                {
+                                                    storeTable = sDataSource.FirstOrDefault()["TableName"].ToString();
+                                                    sDataTableStruc = db.GetTableStructure(storeTable).ToList();
+                                                    Tid = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
+                                                    if (Tid.Count() > 0)
+                                                    {
+                                                        cek_key_of_data = Tid.FirstOrDefault().FieldName;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        if (WithAuth)
+                                        {
+                                            CheckValue = GetData.Instance.GetStoreAuth(storeTable, "", withAuth, UserData.Token);
+                                        }
+                                        else
+                                        {
+                                            CheckValue = GetData.Instance.GetStore(storeTable, "", UserData.Token);
+                                        }
+                                        var listHasil = CheckValue.AsParallel().Where(data => data[cek_key_of_data].ToString() == valueFieldData).ToList();
+                                        if (listHasil.Count() == 0)
+                                        {
+                                            var rs4 = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.TableRef);
+                                            err = rs4.text.ToString();
+                                            msgid = "MDCKCOMBO";
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                err = ex.Message;
+            }
+        }
+        public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadInitPayCumm(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message)
+        {
+            var db = DatabaseFactory.Create();
+            ArrayList arrTemp = new ArrayList();
+            var upData = new Dictionary<string, object>();
+            var Udata = new Dictionary<string, object>();
+            var upDatas = new List<Dictionary<string, object>>();
+            var errImport = string.Empty;
+            var result = new SolreraResult();
+            var rest = new UploadResult();
+            result.success = true;
+            var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
+            UserData UserData = UserData.GetByToken(Token);
+            string createdat = DateConverter.Instance.DatetimeToDateStrDB14(DateTime.Today);
+            string err = "";
+            var message2 = new SolreraMessage();
+            var excelSeq = 1;
+            var totalRowError = 0;
+            var totalRowComplete = 0;
+            var totalRowWarning = 0;
+            try
+            {
+                SoldeVex.PriveBex.Business.PY.PY db1 = new SoldeVex.PriveBex.Business.PY.PY();
+
+                var result1 = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
+                if (!string.IsNullOrWhiteSpace(errImport))
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
+                    throw (new Exception(errImport));
+                }
+
+                var coloumns = db.GetTableStructure("INITPAYCUM").ToList();
+                foreach (TableStructure item in coloumns)
+                {
+                    if (result1 != null && !result1.Columns.Contains(item.FieldName))
+                    {
+                        message = GetMessage.GetMessageWithParam("MDCKCOL", UserData.LangId, item.FieldName);
+
+                        rest.message = message;
+
+                        throw (new Exception(errImport));
+                    }
+                }
+
+
+                if (result1 == null)
+                {
+                    message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
+                }
+                else
+                {
+                    foreach (DataRow row in result1.Rows)
+                    {
+                        var upDataAll = GetData.Instance.ExtractMDDataFromDataRow("INITPAYCUM", row, upData, Udata);
+                        var upDataFirst = upDataAll.FirstOrDefault();
+                        upData.Clear();
+
+                        var EmployeeID = upDataFirst["EmployeeID"].ToString().Trim();
+                        var LastPeriod = upDataFirst["LastPeriod"].ToString().Trim();
+                        var TotReg = upDataFirst["TotReg"].ToString().Trim();
+                        var TotIrreg = upDataFirst["TotIrreg"].ToString().Trim();
+                        var RegNonTax = upDataFirst["RegNonTax"].ToString().Trim();
+                        var PreTaxDed = upDataFirst["PreTaxDed"].ToString().Trim();
+                        var IrregNonTax = upDataFirst["IrregNonTax"].ToString().Trim();
+                        var FuncCostReg = upDataFirst["FuncCostReg"].ToString().Trim();
+                        var FuncCostIrreg = upDataFirst["FuncCostIrreg"].ToString().Trim();
+                        var TaxReg = upDataFirst["TaxReg"].ToString().Trim();
+                        var TaxIrreg = upDataFirst["TaxIrreg"].ToString().Trim();
+
+                        if (!simulate)
+                        {
+                            var lf = new List<WhereClause>();
+                            lf.Clear();
+                            lf.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = EmployeeID });
+                            lf.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
+                            lf.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
+                            var sc = db.GetData("PHRPYTR0301CUM", lf).ToList();
+                            var DelKey1 = new SolreraDataTable(db, "PHRPYTR0301CUM");
+                            DelKey1.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
+                            if (sc.Count() > 0)
+                            {
+                                DelKey1.DeleteDataRows = sc.ToList();
+                                DelKey1.SaveNonCommit(Token);
+                            }
+                        }
+
+
+                        Udata.Clear();
+                        if (!string.IsNullOrEmpty(EmployeeID) && !string.IsNullOrEmpty(LastPeriod) && LastPeriod.Length ==6 && !string.IsNullOrEmpty(TotReg) && !string.IsNullOrEmpty(TotIrreg) && !string.IsNullOrEmpty(RegNonTax) && !string.IsNullOrEmpty(PreTaxDed) && !string.IsNullOrEmpty(IrregNonTax) && !string.IsNullOrEmpty(FuncCostReg) && !string.IsNullOrEmpty(FuncCostIrreg) && !string.IsNullOrEmpty(TaxReg) && !string.IsNullOrEmpty(TaxIrreg))
+                        {
+
+                            Udata.Add("EmployeeID", EmployeeID);
+                            Udata.Add("PayPeriodMonth", LastPeriod.Substring(4, 2));
+                            Udata.Add("PayPeriodYear", LastPeriod.Substring(0, 4));
+                            Udata.Add("RunPeriodMonth", LastPeriod.Substring(4, 2));
+                            Udata.Add("RunPeriodYear", LastPeriod.Substring(0, 4));
+                            Udata.Add("SplitIndicator", "1");
+                            Udata.Add("Number", "1");
+                            Udata.Add("Currency", "IDR");
+                            Udata.Add("Flag", "D");
+                            Udata.Add("CreateBy", UserData.UserName);
+                            Udata.Add("ChangeBy", UserData.UserName);
+                            Udata.Add("CreateDate", createdat);
+                            Udata.Add("ChangeDate", createdat);
+
+
+                            //INSERT REGTAXABLEINCOME
+                            var wageTypeReg = db1.GetPayrollParam("","","REGTAXABLEINCOME");
+                            //INSERT IRREGTAXABLEINCOME
+                            var wageTypeIrReg = db1.GetPayrollParam("","", "IRREGTAXABLEINCOME");
+                            //INSERT MONTHREGTAX
+                            var wageTypeTaxReg = db1.GetPayrollParam("","", "MONTHREGTAX");
+                            //INSERT MONTHIREGTAX 
+                            var wageTypeTaxIrReg = db1.GetPayrollParam("", "", "MONTHIREGTAX");
+
+                            var RegTaxableIncome = (decimal.Parse(TotReg) - decimal.Parse(RegNonTax) - decimal.Parse(PreTaxDed) - decimal.Parse(FuncCostReg));
+                            var IregTaxableIncome = (decimal.Parse(TotIrreg) - decimal.Parse(IrregNonTax) - decimal.Parse(FuncCostIrreg));
+                            var MonthRegTax = decimal.Parse(TaxReg);
+                            var MonthIrRegTax = decimal.Parse(TaxIrreg);
+                            var encrypt1 = SQLUtil.SEN(RegTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encrypt2 = SQLUtil.SEN(IregTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encrypt3 = SQLUtil.SEN(MonthRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encrypt4 = SQLUtil.SEN(MonthIrRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+
+                            //REGTAXABLEINCOME
+                            var res1 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var res = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            res.message = res1;
+                            res.success = true;
+
+                            Udata.Remove("WageType");
+                            Udata.Remove("Rate");
+                            Udata.Remove("Amount");
+
+                            Udata.Add("WageType", wageTypeReg);
+                            Udata.Add("Rate", encrypt1);
+                            Udata.Add("Amount", encrypt1);
+                            upDatas = new List<Dictionary<string, object>>();
+                            upDatas.Add(Udata);
+                            if (!simulate)
+                            {
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                            }
+
+                            //IREGTAXABLEINCOME
+                            var res2 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var res3 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            res3.message = res2;
+                            res3.success = true;
+
+                            Udata.Remove("WageType");
+                            Udata.Remove("Rate");
+                            Udata.Remove("Amount");
+
+                            Udata.Add("WageType", wageTypeIrReg);
+                            Udata.Add("Rate", encrypt2);
+                            Udata.Add("Amount", encrypt2);
+                            upDatas = new List<Dictionary<string, object>>();
+                            upDatas.Add(Udata);
+                            if (!simulate)
+                            {
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                            }
+                            
+                            //MONTHREGTAX
+                            var res4 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var res5 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            res5.message = res4;
+                            res5.success = true;
+
+                            Udata.Remove("WageType");
+                            Udata.Remove("Rate");
+                            Udata.Remove("Amount");
+
+                            Udata.Add("WageType", wageTypeTaxReg);
+                            Udata.Add("Rate", encrypt3);
+                            Udata.Add("Amount", encrypt3);
+                            upDatas = new List<Dictionary<string, object>>();
+                            upDatas.Add(Udata);
+                            if (!simulate)
+                            {
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                            }
+
+                            //MONTHIREGTAX
+                            var res6 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var res7 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            res7.message = res6;
+                            res7.success = true;
+
+                            Udata.Remove("WageType");
+                            Udata.Remove("Rate");
+                            Udata.Remove("Amount");
+
+                            Udata.Add("WageType", wageTypeTaxIrReg);
+                            Udata.Add("Rate", encrypt4);
+                            Udata.Add("Amount", encrypt4);
+                            upDatas = new List<Dictionary<string, object>>();
+                            upDatas.Add(Udata);
+                            if (!simulate)
+                            {
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                            }
+
+                            //Jika success ke 4
+                            if (res.success && res3.success && res5.success && res7.success)
+                            {
+                                var tempRowErr = new
+                                {
+                                    RecordKe = excelSeq,
+                                    COLUM1 = EmployeeID,
+                                    STATUS = "Success",
+                                    remarkMessageID = message.id,
+                                    textError = message.text
+                                };
+                                totalRowComplete++;
+
+                                arrTemp.Add(tempRowErr);
+                            }
+                            else
+                            {
+                                //Kalau terjadi error salah satunya (Pertama)
+                                var tempRowErr = new
+                                {
+                                    RecordKe = excelSeq,
+                                    COLUM1 = EmployeeID,
+                                    STATUS = "Error",
+                                    remarkMessageID = message.id,
+                                    textError = res.message.text + " # " + res3.message.text + " # " + res5.message.text + " # " + res7.message.text
+                                };
+                                totalRowError++;
+
+                                arrTemp.Add(tempRowErr);
+                            }
+
+
+
+                        }
+                        // kondisi awal kalau not null emolyee dan lastperiod
+                        else
+                        {
+                            var tempRowErr = new
+                            {
+                                RecordKe = "Record ke-" + excelSeq,
+                                COLUM1 = "Few fields are empty.",
+                                STATUS = "Error"
+                            };
+                            totalRowError++;
+
+                            arrTemp.Add(tempRowErr);
+
+                        }
+
+                        excelSeq++;
+                    }
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                message = GetMessage.GetMessageWithParam("000005", UserData.LangId, ex.Message);
+            }
+            rest.data = arrTemp;
+            rest.totalError = totalRowError;
+            rest.totalSucces = totalRowComplete;
+            rest.totalWarning = totalRowWarning;
+            rest.message = message;
+            return rest;
+
+        }
+    }
+}
