@@ -94,7 +94,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                 lists.Add(upDataFirst);
 
-                                SoldeVex.PriveBex.Data.Element.UploadData.Instance.CekStandardValidasi(false, upDataFirst, coloumns, UserData, tableName, db, ref errImport,ref typeProcessError);
+                                CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, tableName, db, ref errImport,ref typeProcessError);
 
                                 if (string.IsNullOrEmpty(errImport))
                                 {
@@ -178,7 +178,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     message.text = null;
                                 }
 
-
+                                rowNumber++;
                             }
                         }
                         else
@@ -604,7 +604,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 message.id = null;
                                 message.text = null;
                             }
-
+                            rowNumber++;
                         }
                     }
                     else
@@ -948,7 +948,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                         rest.message = message;
 
-                        throw (new Exception(errImport));
+                        throw (new Exception(message.text));
                     }
                 }
 

@@ -1,0 +1,7 @@
+namespace SoldeVex.PriveBex.Data.Element
+{
+    public enum ActionSave
+    {
+        Save
+    }
+}
