@@ -62,6 +62,7 @@ namespace SolreraER_Beta.Tests
 
         public void Dispose()
         {
+            db.Dispose();
             Directory.Delete(folder, true);
         }
     }

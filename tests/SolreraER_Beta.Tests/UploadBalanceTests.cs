@@ -88,12 +88,13 @@ namespace SolreraER_Beta.Tests
         }
 
         [Fact]
-        public void SimulateWritesNothing()
+        public void SimulateWritesNothingAndClearsNothing()
         {
-            var result = Upload(Balances(new[] { "C01", "1100", "CC1", "500" }), simulate: true);
+            Upload(Balances(new[] { "C01", "1100", "CC1", "500" }));
+            var result = Upload(Balances(new[] { "C01", "1100", "CC1", "900" }, new[] { "C01", "2100", "CC1", "700" }), clearFirst: "1", simulate: true);
 
-            Assert.Equal(1, result.totalSucces);
-            Assert.Empty(Rows("PTRFICOMPACCBALANCE"));
+            Assert.Equal(2, result.totalSucces);
+            Assert.Equal("500", Assert.Single(Rows("PTRFICOMPACCBALANCE"))["Amount"]);
         }
     }
 }

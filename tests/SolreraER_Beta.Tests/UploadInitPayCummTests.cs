@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Core.Util;
@@ -35,14 +36,20 @@ namespace SolreraER_Beta.Tests
         }
 
         [Fact]
-        public void EmptyFieldsAndMissingTemplateColumnsAreErrors()
+        public void EmptyFieldsMissingTemplateColumnsAndFailedSavesAreErrorsAndKeepTheOldRows()
         {
-            var result = Upload(Template, new[] { "E1", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "" });
-            Assert.Equal("Few fields are empty.", Column(result.data, "COLUM1").Single());
+            Upload(Template, new[] { "E1", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "15" });
+            var result = Upload(Template, new[] { "E1", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "" }, new[] { "E2", "2026", "1000", "500", "100", "50", "20", "30", "10", "40", "15" });
+            Assert.Equal(new[] { "Few fields are empty.", "Few fields are empty." }, Column(result.data, "COLUM1"));
 
             var missing = Upload(Template.Replace(",TaxIrreg", ""), new[] { "E1", "202601", "1000", "500", "100", "50", "20", "30", "10", "40" });
             Assert.Equal("Column TaxIrreg is missing in the file.", missing.message.text);
-            Assert.Empty(Rows("PHRPYTR0301CUM"));
+            Assert.Equal(4, Rows("PHRPYTR0301CUM").Count);
+
+            var message = new SolreraMessage();
+            var file = Excel(("INITPAYCUM", new List<Dictionary<string, object>>() { Row(Template, "E2", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "15") }));
+            var failed = SoldeVex.PriveBex.Business.Upload.Upload.Instance.UploadInitPayCumm("INITPAYCUM", file, Token, false, false, ref message);
+            Assert.Equal("Error", Column(failed.data, "STATUS").Single());
         }
     }
 }

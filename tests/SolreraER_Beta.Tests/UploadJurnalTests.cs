@@ -38,8 +38,8 @@ namespace SolreraER_Beta.Tests
         public void BalancedDocumentsAreSavedUnderNewNumbers()
         {
             Insert("PCMEPDOCTYPE", ("Module", "FIN"), ("DocType", "JV"), ("TableName", "PTRFIJOURNALHDR"), ("LastNumber", 100));
+            Doc("2", "202602", "20260210", "0", credit: "100.00");
             Doc("1", "202601", "20260115", "9");
-            Doc("2", "202602", "20260210", "0");
 
             var result = Upload();
 
@@ -80,8 +80,9 @@ namespace SolreraER_Beta.Tests
         {
             Doc("1", "202601", "20260115", "9", creditItemNo: "1");
 
-            Upload();
+            var result = Upload();
 
+            Assert.Contains("UNIQUE constraint failed", Column(result.data, "textError")[1]);
             Assert.Empty(Rows("PTRFIJOURNALHDR"));
             Assert.Empty(Rows("PTRFIJOURNALITEM"));
             Assert.Equal(0L, Rows("PCMEPDOCTYPE", ("DocType", "JV")).Single()["LastNumber"]);

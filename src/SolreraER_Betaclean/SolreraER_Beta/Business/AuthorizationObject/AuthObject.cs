@@ -14,7 +14,8 @@ namespace SoldeVex.PriveBex.Business.AuthorizationObject
             var listFilter = new List<WhereClause>();
             listFilter.Add(new WhereClause() { FieldName = "AuthObject", Operator = WhereClauseOperator.Equal, TargetValue = authObject });
             listFilter.Add(new WhereClause() { FieldName = "UserName", Operator = WhereClauseOperator.Equal, TargetValue = UserData.GetByToken(token).UserName });
-            var auths = DatabaseFactory.Create().GetData("SAUTHOBJECT", listFilter).ToList();
+            using var db = DatabaseFactory.Create();
+            var auths = db.GetData("SAUTHOBJECT", listFilter).ToList();
             if (auths.Count() == 0)
                 return auths;
 

@@ -14,7 +14,7 @@ namespace SoldeVex.PriveBex.Business.Finance
         //saves a document under the next number of its document type (keyValue): header, items ({ itemTable: record }) and the new last number in one transaction
         public void SaveDocument(string module, string docType, List<Dictionary<string, object>> header, List<Dictionary<string, object>> items, ActionSave action, bool forceAction, bool simulate, string token, ref string keyValue, ref SolreraMessage msg, string source)
         {
-            var db = DatabaseFactory.Create();
+            using var db = DatabaseFactory.Create();
             db.BeginTransaction();
             try
             {

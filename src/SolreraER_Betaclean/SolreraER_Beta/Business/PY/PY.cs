@@ -13,7 +13,8 @@ namespace SoldeVex.PriveBex.Business.PY
             var listFilter = new List<WhereClause>();
             listFilter.Add(new WhereClause() { FieldName = "Module", Operator = WhereClauseOperator.Equal, TargetValue = "PY" });
             listFilter.Add(new WhereClause() { FieldName = "Parameter", Operator = WhereClauseOperator.Equal, TargetValue = parameter });
-            return DatabaseFactory.Create().GetData("PCMEPGENPARAM", listFilter).FirstOrDefault()?["Value1"].ToString();
+            using var db = DatabaseFactory.Create();
+            return db.GetData("PCMEPGENPARAM", listFilter).FirstOrDefault()?["Value1"].ToString();
         }
     }
 }

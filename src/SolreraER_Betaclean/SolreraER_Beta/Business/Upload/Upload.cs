@@ -29,7 +29,7 @@ namespace SoldeVex.PriveBex.Business.Upload
         }
         public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadBalance(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message, string CompanyID, string FiscalYearRun, string FiscalPeriodRun, string IsClearFirst)
         {
-            var db = DatabaseFactory.Create();
+            using var db = DatabaseFactory.Create();
             ArrayList arrTemp = new ArrayList();
             var upData = new Dictionary<string, object>();
             var Udata = new Dictionary<string, object>();
@@ -98,7 +98,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                 if (string.IsNullOrEmpty(errImport))
                                 {
-                                    if (IsClearFirst == "1")
+                                    if (IsClearFirst == "1" && !simulate)
                                     {
                                         //delete data table
                                         var listFilter2 = new List<WhereClause>();
@@ -222,7 +222,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
         public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadJurnal(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message, string CompanyID, string FiscalYearRun, string FiscalPeriodRun)
         {
-            var db = DatabaseFactory.Create();
+            using var db = DatabaseFactory.Create();
             ArrayList arrTemp = new ArrayList();
             var errImport = string.Empty;
             var result = new SolreraResult();
@@ -273,7 +273,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                         {
                             if (row["DocNo"].ToString() != "")
                             {
-                                lastDocNo = Convert.ToInt32(row["DocNo"].ToString());
+                                lastDocNo = Math.Max(lastDocNo, Convert.ToInt32(row["DocNo"].ToString()));
                             }
                             rowJurnalHeader = rowJurnalHeader + 1;
                         }
@@ -365,11 +365,11 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     }
                                 }
                             }
-                            if (Sum2.ToString() != Sum1.ToString())
+                            if (Sum2 != Sum1)
                             {
                                 err = "Debet Amount and Credit Amount is not balance";
                             }
-                            if (Sum4.ToString() != Sum3.ToString())
+                            if (Sum4 != Sum3)
                             {
                                 errCompCurr = "Debet Amount Company Currency and Credit Amount Company Currency is not balance";
                             }
@@ -439,6 +439,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
                                                                     acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
+                                                                    if (!string.IsNullOrEmpty(msg.text))
+                                                                        err = tableName + " - " + msg.text;
                                                                 }
                                                             }
                                                         }
@@ -466,6 +468,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
                                                                     acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
+                                                                    if (!string.IsNullOrEmpty(msg.text))
+                                                                        err = tableName + " - " + msg.text;
                                                                 }
                                                             }
                                                             else
@@ -910,7 +914,7 @@ namespace SoldeVex.PriveBex.Business.Upload
         }
         public SoldeVex.PriveBex.Core.Application.Message.UploadResult UploadInitPayCumm(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SoldeVex.PriveBex.Core.Application.Message.SolreraMessage message)
         {
-            var db = DatabaseFactory.Create();
+            using var db = DatabaseFactory.Create();
             ArrayList arrTemp = new ArrayList();
             var upData = new Dictionary<string, object>();
             var Udata = new Dictionary<string, object>();
@@ -977,27 +981,25 @@ namespace SoldeVex.PriveBex.Business.Upload
                         var TaxReg = upDataFirst["TaxReg"].ToString().Trim();
                         var TaxIrreg = upDataFirst["TaxIrreg"].ToString().Trim();
 
-                        if (!simulate)
-                        {
-                            var lf = new List<WhereClause>();
-                            lf.Clear();
-                            lf.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = EmployeeID });
-                            lf.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
-                            lf.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
-                            var sc = db.GetData("PHRPYTR0301CUM", lf).ToList();
-                            var DelKey1 = new SolreraDataTable(db, "PHRPYTR0301CUM");
-                            DelKey1.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
-                            if (sc.Count() > 0)
-                            {
-                                DelKey1.DeleteDataRows = sc.ToList();
-                                DelKey1.SaveNonCommit(Token);
-                            }
-                        }
-
-
                         Udata.Clear();
                         if (!string.IsNullOrEmpty(EmployeeID) && !string.IsNullOrEmpty(LastPeriod) && LastPeriod.Length ==6 && !string.IsNullOrEmpty(TotReg) && !string.IsNullOrEmpty(TotIrreg) && !string.IsNullOrEmpty(RegNonTax) && !string.IsNullOrEmpty(PreTaxDed) && !string.IsNullOrEmpty(IrregNonTax) && !string.IsNullOrEmpty(FuncCostReg) && !string.IsNullOrEmpty(FuncCostIrreg) && !string.IsNullOrEmpty(TaxReg) && !string.IsNullOrEmpty(TaxIrreg))
                         {
+                            if (!simulate)
+                            {
+                                var lf = new List<WhereClause>();
+                                lf.Clear();
+                                lf.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = EmployeeID });
+                                lf.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
+                                lf.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
+                                var sc = db.GetData("PHRPYTR0301CUM", lf).ToList();
+                                var DelKey1 = new SolreraDataTable(db, "PHRPYTR0301CUM");
+                                DelKey1.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
+                                if (sc.Count() > 0)
+                                {
+                                    DelKey1.DeleteDataRows = sc.ToList();
+                                    DelKey1.SaveNonCommit(Token);
+                                }
+                            }
 
                             Udata.Add("EmployeeID", EmployeeID);
                             Udata.Add("PayPeriodMonth", LastPeriod.Substring(4, 2));
@@ -1049,7 +1051,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res1);
+                                res.message = res1;
+                                res.success = string.IsNullOrEmpty(res1.text);
                             }
 
                             //IREGTAXABLEINCOME
@@ -1069,7 +1073,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res2);
+                                res3.message = res2;
+                                res3.success = string.IsNullOrEmpty(res2.text);
                             }
                             
                             //MONTHREGTAX
@@ -1089,7 +1095,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res4);
+                                res5.message = res4;
+                                res5.success = string.IsNullOrEmpty(res4.text);
                             }
 
                             //MONTHIREGTAX
@@ -1109,7 +1117,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref message);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res6);
+                                res7.message = res6;
+                                res7.success = string.IsNullOrEmpty(res6.text);
                             }
 
                             //Jika success ke 4

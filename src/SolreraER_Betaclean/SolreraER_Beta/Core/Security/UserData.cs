@@ -17,7 +17,8 @@ namespace SoldeVex.PriveBex.Core.Security
         {
             var listFilter = new List<WhereClause>();
             listFilter.Add(new WhereClause() { FieldName = "Token", Operator = WhereClauseOperator.Equal, TargetValue = token });
-            var session = DatabaseFactory.Create().GetData("SUSERSESSION", listFilter).FirstOrDefault();
+            using var db = DatabaseFactory.Create();
+            var session = db.GetData("SUSERSESSION", listFilter).FirstOrDefault();
             if (session == null)
                 throw (new Exception("No session for this token."));
 

@@ -1,9 +1,10 @@
+using System;
 using System.Collections.Generic;
 using SoldeVex.PriveBex.Data.Core;
 
 namespace SoldeVex.PriveBex.Data.Access
 {
-    public interface IDatabase
+    public interface IDatabase : IDisposable
     {
         IEnumerable<Dictionary<string, object>> GetData(string tableName, List<WhereClause> filter);
         IEnumerable<TableStructure> GetTableStructure(string tableName);

@@ -18,7 +18,7 @@ namespace SoldeVex.PriveBex.Data.Access
 
         public IEnumerable<Dictionary<string, object>> GetData(string tableName, List<WhereClause> filter)
         {
-            var command = Command("SELECT * FROM " + Quote(tableName) + Where(filter), filter.Select(x => x.TargetValue));
+            using var command = Command("SELECT * FROM " + Quote(tableName) + Where(filter), filter.Select(x => x.TargetValue));
             var rows = new List<Dictionary<string, object>>();
             using (var reader = command.ExecuteReader())
             {
@@ -59,12 +59,14 @@ namespace SoldeVex.PriveBex.Data.Access
             var columns = GetData("pragma_table_info", new List<WhereClause>() { new WhereClause() { FieldName = "arg", Operator = WhereClauseOperator.Equal, TargetValue = tableName } }).Select(x => x["name"].ToString());
             var fields = record.Keys.Where(columns.Contains).ToList();
             var sql = (replace ? "INSERT OR REPLACE INTO " : "INSERT INTO ") + Quote(tableName) + " (" + string.Join(", ", fields.Select(Quote)) + ") VALUES (" + string.Join(", ", fields.Select((x, i) => "@p" + i)) + ")";
-            Command(sql, fields.Select(x => record[x])).ExecuteNonQuery();
+            using var command = Command(sql, fields.Select(x => record[x]));
+            command.ExecuteNonQuery();
         }
 
         public void Delete(string tableName, List<WhereClause> filter)
         {
-            Command("DELETE FROM " + Quote(tableName) + Where(filter), filter.Select(x => x.TargetValue)).ExecuteNonQuery();
+            using var command = Command("DELETE FROM " + Quote(tableName) + Where(filter), filter.Select(x => x.TargetValue));
+            command.ExecuteNonQuery();
         }
 
         public void BeginTransaction()
@@ -82,6 +84,11 @@ namespace SoldeVex.PriveBex.Data.Access
         {
             transaction.Rollback();
             transaction = null;
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
         }
 
         private IEnumerable<TableStructure> Fields(string tableName, string flag)

@@ -53,7 +53,8 @@ namespace SoldeVex.PriveBex.Data.Element
         //fills upData with the row's cells for the table's fields ("" for an empty or absent cell) and returns a copy of it
         public List<Dictionary<string, object>> ExtractMDDataFromDataRow(string tableName, DataRow row, Dictionary<string, object> upData, Dictionary<string, object> Udata)
         {
-            foreach (var field in DatabaseFactory.Create().GetTableStructure(tableName))
+            using var db = DatabaseFactory.Create();
+            foreach (var field in db.GetTableStructure(tableName))
             {
                 upData[field.FieldName] = row.Table.Columns.Contains(field.FieldName) ? Convert.ToString(row[field.FieldName], CultureInfo.InvariantCulture) ?? "" : "";
             }
@@ -62,7 +63,8 @@ namespace SoldeVex.PriveBex.Data.Element
 
         public IEnumerable<Dictionary<string, string>> GetStore(string storeName, string filter, string token)
         {
-            return DatabaseFactory.Create().GetData(storeName, new List<WhereClause>()).Select(x => x.ToDictionary(f => f.Key, f => f.Value.ToString())).ToList();
+            using var db = DatabaseFactory.Create();
+            return db.GetData(storeName, new List<WhereClause>()).Select(x => x.ToDictionary(f => f.Key, f => f.Value.ToString())).ToList();
         }
 
         //the store's rows, narrowed to the employees that authObject allows the user where the store has EmployeeID

@@ -23,7 +23,7 @@ namespace SoldeVex.PriveBex.Data.Element
         //inserts the rows in one transaction (forceAction replaces a row with the same key; simulate keeps nothing); a failure sets message
         public void SaveTableData(string tableName, List<Dictionary<string, object>> rows, ActionSave action, bool forceAction, bool simulate, string token, ref SolreraMessage message)
         {
-            var db = DatabaseFactory.Create();
+            using var db = DatabaseFactory.Create();
             db.BeginTransaction();
             try
             {

@@ -13,7 +13,8 @@ namespace SoldeVex.PriveBex.Core.Application.Message
             var listFilter = new List<WhereClause>();
             listFilter.Add(new WhereClause() { FieldName = "MessageID", Operator = WhereClauseOperator.Equal, TargetValue = msgId });
             listFilter.Add(new WhereClause() { FieldName = "LangID", Operator = WhereClauseOperator.Equal, TargetValue = langId });
-            var template = DatabaseFactory.Create().GetData("SMESSAGE", listFilter).FirstOrDefault();
+            using var db = DatabaseFactory.Create();
+            var template = db.GetData("SMESSAGE", listFilter).FirstOrDefault();
             var text = template == null ? msgId : template["MessageText"].ToString();
             var parts = param.Split('$');
             for (var i = 0; i < parts.Length; i++)
