@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Core.Util;
@@ -12,9 +11,14 @@ namespace SolreraER_Beta.Tests
 
         private UploadResult Upload(string header, params string[][] rows)
         {
+            return Upload("PHRPYTR0301CUM", header, rows);
+        }
+
+        private UploadResult Upload(string table, string header, params string[][] rows)
+        {
             var message = new SolreraMessage();
             var file = Excel(("INITPAYCUM", rows.Select(x => Row(header, x)).ToList()));
-            return SoldeVex.PriveBex.Business.Upload.Upload.Instance.UploadInitPayCumm("PHRPYTR0301CUM", file, Token, false, false, ref message);
+            return SoldeVex.PriveBex.Business.Upload.Upload.Instance.UploadInitPayCumm(table, file, Token, false, false, ref message);
         }
 
         [Fact]
@@ -46,9 +50,7 @@ namespace SolreraER_Beta.Tests
             Assert.Equal("Column TaxIrreg is missing in the file.", missing.message.text);
             Assert.Equal(4, Rows("PHRPYTR0301CUM").Count);
 
-            var message = new SolreraMessage();
-            var file = Excel(("INITPAYCUM", new List<Dictionary<string, object>>() { Row(Template, "E2", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "15") }));
-            var failed = SoldeVex.PriveBex.Business.Upload.Upload.Instance.UploadInitPayCumm("INITPAYCUM", file, Token, false, false, ref message);
+            var failed = Upload("INITPAYCUM", Template, new[] { "E2", "202601", "1000", "500", "100", "50", "20", "30", "10", "40", "15" });
             Assert.Equal("Error", Column(failed.data, "STATUS").Single());
         }
     }
