@@ -292,13 +292,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                             var listFilterDy = new List<WhereClause>();
                             var docnoHeader = 0;
                             var docType = string.Empty;
-                            var nameTabl = string.Empty;
+                            var tableNameJurnalHeader = string.Empty;
                             var UploadDataResult = new List<Dictionary<string, object>>();
-                            var tableNameJurnalHeader = result1[1].TableName.ToString();
-                            decimal Sum1 = 0;
-                            decimal Sum2 = 0;
-                            decimal Sum3 = 0;
-                            decimal Sum4 = 0;
+                            var tableNameJurnalItem = result1[1].TableName.ToString();
+                            decimal sumCredit = 0;
+                            decimal sumDebet = 0;
+                            decimal sumCreditCompCurr = 0;
+                            decimal sumDebetCompCurr = 0;
 
                             foreach (DataRow row in result1[1].Rows)
                             {
@@ -309,15 +309,15 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     {
                                         var upData = new Dictionary<string, object>();
                                         var Udata = new Dictionary<string, object>();
-                                        var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableNameJurnalHeader, row, upData, Udata);
+                                        var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableNameJurnalItem, row, upData, Udata);
                                         upData.Clear();
-                                        var dt = new SolreraDataTable(db, tableNameJurnalHeader);
-                                        var coloumns = dt.FieldStructure = db.GetTableStructure(tableNameJurnalHeader).ToList();
-                                        var catalog = db.GetTableCatalog(tableNameJurnalHeader).FirstOrDefault();
-                                        var keys = db.GetTableKey(tableNameJurnalHeader).ToList();
-                                        var identities = db.GetTableIndentity(tableNameJurnalHeader).ToList();
+                                        var dt = new SolreraDataTable(db, tableNameJurnalItem);
+                                        var coloumns = dt.FieldStructure = db.GetTableStructure(tableNameJurnalItem).ToList();
+                                        var catalog = db.GetTableCatalog(tableNameJurnalItem).FirstOrDefault();
+                                        var keys = db.GetTableKey(tableNameJurnalItem).ToList();
+                                        var identities = db.GetTableIndentity(tableNameJurnalItem).ToList();
                                         var upDataFirst = upDataAll.FirstOrDefault();
-                                        CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, tableNameJurnalHeader, db, ref errValidation, ref msgid);
+                                        CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, tableNameJurnalItem, db, ref errValidation, ref msgid);
 
                                         //cek validasi upload item
                                         if (string.IsNullOrEmpty(errValidation))
@@ -328,14 +328,14 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 UploadData["DocNo"] = "";
                                                 UploadData["FlagCrud"] = "I";
                                                 var objUploadData = new Dictionary<string, object>();
-                                                objUploadData.Add(tableNameJurnalHeader, UploadData);
+                                                objUploadData.Add(tableNameJurnalItem, UploadData);
                                                 UploadDataResult.Add(objUploadData);
-                                                Sum1 = Convert.ToDecimal(Sum1) + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
-                                                Sum2 = Convert.ToDecimal(Sum2) + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
-                                                Sum3 = Convert.ToDecimal(Sum3) + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
-                                                Sum4 = Convert.ToDecimal(Sum4) + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
+                                                sumCredit = Convert.ToDecimal(sumCredit) + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
+                                                sumDebet = Convert.ToDecimal(sumDebet) + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
+                                                sumCreditCompCurr = Convert.ToDecimal(sumCreditCompCurr) + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
+                                                sumDebetCompCurr = Convert.ToDecimal(sumDebetCompCurr) + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
 
-                                                nameTabl = result1[0].TableName.ToString();
+                                                tableNameJurnalHeader = result1[0].TableName.ToString();
                                                 foreach (DataRow row1 in result1[0].Rows)
                                                 {
                                                     if (row1["DocNo"].ToString() != "")
@@ -359,24 +359,24 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         else
                                         {
                                             errImport = errValidation;
-                                            errDetail = tableNameJurnalHeader + " - " + errValidation;
+                                            errDetail = tableNameJurnalItem + " - " + errValidation;
                                         }
 
                                     }
                                 }
                             }
-                            if (Sum2 != Sum1)
+                            if (sumDebet != sumCredit)
                             {
                                 err = "Debet Amount and Credit Amount is not balance";
                             }
-                            if (Sum4 != Sum3)
+                            if (sumDebetCompCurr != sumCreditCompCurr)
                             {
                                 errCompCurr = "Debet Amount Company Currency and Credit Amount Company Currency is not balance";
                             }
                             if (string.IsNullOrEmpty(errImport))
                             {
                                 typeErrorProcessShow = string.Empty;
-                                nameTabl = result1[0].TableName;
+                                tableNameJurnalHeader = result1[0].TableName;
                                 foreach (DataRow row in result1[0].Rows)
                                 {
                                     if (row["DocNo"].ToString() != "")
@@ -387,15 +387,15 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         {
                                             var upData = new Dictionary<string, object>();
                                             var Udata = new Dictionary<string, object>();
-                                            var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(nameTabl, row, upData, Udata);
+                                            var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableNameJurnalHeader, row, upData, Udata);
                                             upData.Clear();
-                                            var dt = new SolreraDataTable(db, nameTabl);
-                                            var coloumns = dt.FieldStructure = db.GetTableStructure(nameTabl).ToList();
-                                            var catalog = db.GetTableCatalog(nameTabl).FirstOrDefault();
-                                            var keys = db.GetTableKey(nameTabl).ToList();
-                                            var identities = db.GetTableIndentity(nameTabl).ToList();
+                                            var dt = new SolreraDataTable(db, tableNameJurnalHeader);
+                                            var coloumns = dt.FieldStructure = db.GetTableStructure(tableNameJurnalHeader).ToList();
+                                            var catalog = db.GetTableCatalog(tableNameJurnalHeader).FirstOrDefault();
+                                            var keys = db.GetTableKey(tableNameJurnalHeader).ToList();
+                                            var identities = db.GetTableIndentity(tableNameJurnalHeader).ToList();
                                             var upDataFirst = upDataAll.FirstOrDefault();
-                                            CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, nameTabl, db, ref errValidation, ref msgid);
+                                            CekStandardValidasiUploadJurnal(false, upDataFirst, coloumns, UserData, tableNameJurnalHeader, db, ref errValidation, ref msgid);
                                             if (string.IsNullOrEmpty(errValidation) && string.IsNullOrEmpty(err) && string.IsNullOrEmpty(errCompCurr))
                                             {
                                                 //cek validasi validasi 201505
@@ -435,10 +435,10 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                             {
                                                                 if (!simulate)
                                                                 {
-                                                                    var acRes = new SoldeVex.PriveBex.Business.Finance.SysCore();
+                                                                    var sysCore = new SoldeVex.PriveBex.Business.Finance.SysCore();
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
-                                                                    acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
+                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
                                                                     if (!string.IsNullOrEmpty(msg.text))
                                                                         err = tableName + " - " + msg.text;
                                                                 }
@@ -464,10 +464,10 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                                                 if (!simulate)
                                                                 {
-                                                                    var acRes = new SoldeVex.PriveBex.Business.Finance.SysCore();
+                                                                    var sysCore = new SoldeVex.PriveBex.Business.Finance.SysCore();
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
-                                                                    acRes.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
+                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
                                                                     if (!string.IsNullOrEmpty(msg.text))
                                                                         err = tableName + " - " + msg.text;
                                                                 }
