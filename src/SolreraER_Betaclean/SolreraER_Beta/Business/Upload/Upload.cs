@@ -934,7 +934,7 @@ namespace SoldeVex.PriveBex.Business.Upload
             var totalRowWarning = 0;
             try
             {
-                SoldeVex.PriveBex.Business.PY.PY db1 = new SoldeVex.PriveBex.Business.PY.PY();
+                SoldeVex.PriveBex.Business.PY.PY py = new SoldeVex.PriveBex.Business.PY.PY();
 
                 var result1 = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
                 if (!string.IsNullOrWhiteSpace(errImport))
@@ -986,17 +986,17 @@ namespace SoldeVex.PriveBex.Business.Upload
                         {
                             if (!simulate)
                             {
-                                var lf = new List<WhereClause>();
-                                lf.Clear();
-                                lf.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = EmployeeID });
-                                lf.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
-                                lf.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
-                                var sc = db.GetData("PHRPYTR0301CUM", lf).ToList();
+                                var listFilter = new List<WhereClause>();
+                                listFilter.Clear();
+                                listFilter.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = EmployeeID });
+                                listFilter.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
+                                listFilter.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
+                                var dtCumulation = db.GetData("PHRPYTR0301CUM", listFilter).ToList();
                                 var DelKey1 = new SolreraDataTable(db, "PHRPYTR0301CUM");
                                 DelKey1.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
-                                if (sc.Count() > 0)
+                                if (dtCumulation.Count() > 0)
                                 {
-                                    DelKey1.DeleteDataRows = sc.ToList();
+                                    DelKey1.DeleteDataRows = dtCumulation.ToList();
                                     DelKey1.SaveNonCommit(Token);
                                 }
                             }
@@ -1017,113 +1017,113 @@ namespace SoldeVex.PriveBex.Business.Upload
 
 
                             //INSERT REGTAXABLEINCOME
-                            var wageTypeReg = db1.GetPayrollParam("","","REGTAXABLEINCOME");
+                            var wageTypeReg = py.GetPayrollParam("","","REGTAXABLEINCOME");
                             //INSERT IRREGTAXABLEINCOME
-                            var wageTypeIrReg = db1.GetPayrollParam("","", "IRREGTAXABLEINCOME");
+                            var wageTypeIrReg = py.GetPayrollParam("","", "IRREGTAXABLEINCOME");
                             //INSERT MONTHREGTAX
-                            var wageTypeTaxReg = db1.GetPayrollParam("","", "MONTHREGTAX");
+                            var wageTypeTaxReg = py.GetPayrollParam("","", "MONTHREGTAX");
                             //INSERT MONTHIREGTAX 
-                            var wageTypeTaxIrReg = db1.GetPayrollParam("", "", "MONTHIREGTAX");
+                            var wageTypeTaxIrReg = py.GetPayrollParam("", "", "MONTHIREGTAX");
 
                             var RegTaxableIncome = (decimal.Parse(TotReg) - decimal.Parse(RegNonTax) - decimal.Parse(PreTaxDed) - decimal.Parse(FuncCostReg));
                             var IregTaxableIncome = (decimal.Parse(TotIrreg) - decimal.Parse(IrregNonTax) - decimal.Parse(FuncCostIrreg));
                             var MonthRegTax = decimal.Parse(TaxReg);
                             var MonthIrRegTax = decimal.Parse(TaxIrreg);
-                            var encrypt1 = SQLUtil.SEN(RegTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                            var encrypt2 = SQLUtil.SEN(IregTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                            var encrypt3 = SQLUtil.SEN(MonthRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
-                            var encrypt4 = SQLUtil.SEN(MonthIrRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encryptReg = SQLUtil.SEN(RegTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encryptIrReg = SQLUtil.SEN(IregTaxableIncome.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encryptTaxReg = SQLUtil.SEN(MonthRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                            var encryptTaxIrReg = SQLUtil.SEN(MonthIrRegTax.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
 
                             //REGTAXABLEINCOME
-                            var res1 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
-                            var res = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
-                            res.message = res1;
-                            res.success = true;
+                            var msgReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var resReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            resReg.message = msgReg;
+                            resReg.success = true;
 
                             Udata.Remove("WageType");
                             Udata.Remove("Rate");
                             Udata.Remove("Amount");
 
                             Udata.Add("WageType", wageTypeReg);
-                            Udata.Add("Rate", encrypt1);
-                            Udata.Add("Amount", encrypt1);
+                            Udata.Add("Rate", encryptReg);
+                            Udata.Add("Amount", encryptReg);
                             upDatas = new List<Dictionary<string, object>>();
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res1);
-                                res.message = res1;
-                                res.success = string.IsNullOrEmpty(res1.text);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref msgReg);
+                                resReg.message = msgReg;
+                                resReg.success = string.IsNullOrEmpty(msgReg.text);
                             }
 
                             //IREGTAXABLEINCOME
-                            var res2 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
-                            var res3 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
-                            res3.message = res2;
-                            res3.success = true;
+                            var msgIrReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var resIrReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            resIrReg.message = msgIrReg;
+                            resIrReg.success = true;
 
                             Udata.Remove("WageType");
                             Udata.Remove("Rate");
                             Udata.Remove("Amount");
 
                             Udata.Add("WageType", wageTypeIrReg);
-                            Udata.Add("Rate", encrypt2);
-                            Udata.Add("Amount", encrypt2);
+                            Udata.Add("Rate", encryptIrReg);
+                            Udata.Add("Amount", encryptIrReg);
                             upDatas = new List<Dictionary<string, object>>();
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res2);
-                                res3.message = res2;
-                                res3.success = string.IsNullOrEmpty(res2.text);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref msgIrReg);
+                                resIrReg.message = msgIrReg;
+                                resIrReg.success = string.IsNullOrEmpty(msgIrReg.text);
                             }
                             
                             //MONTHREGTAX
-                            var res4 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
-                            var res5 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
-                            res5.message = res4;
-                            res5.success = true;
+                            var msgTaxReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var resTaxReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            resTaxReg.message = msgTaxReg;
+                            resTaxReg.success = true;
 
                             Udata.Remove("WageType");
                             Udata.Remove("Rate");
                             Udata.Remove("Amount");
 
                             Udata.Add("WageType", wageTypeTaxReg);
-                            Udata.Add("Rate", encrypt3);
-                            Udata.Add("Amount", encrypt3);
+                            Udata.Add("Rate", encryptTaxReg);
+                            Udata.Add("Amount", encryptTaxReg);
                             upDatas = new List<Dictionary<string, object>>();
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res4);
-                                res5.message = res4;
-                                res5.success = string.IsNullOrEmpty(res4.text);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref msgTaxReg);
+                                resTaxReg.message = msgTaxReg;
+                                resTaxReg.success = string.IsNullOrEmpty(msgTaxReg.text);
                             }
 
                             //MONTHIREGTAX
-                            var res6 = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
-                            var res7 = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
-                            res7.message = res6;
-                            res7.success = true;
+                            var msgTaxIrReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
+                            var resTaxIrReg = new SoldeVex.PriveBex.Core.Application.Message.SolreraResult();
+                            resTaxIrReg.message = msgTaxIrReg;
+                            resTaxIrReg.success = true;
 
                             Udata.Remove("WageType");
                             Udata.Remove("Rate");
                             Udata.Remove("Amount");
 
                             Udata.Add("WageType", wageTypeTaxIrReg);
-                            Udata.Add("Rate", encrypt4);
-                            Udata.Add("Amount", encrypt4);
+                            Udata.Add("Rate", encryptTaxIrReg);
+                            Udata.Add("Amount", encryptTaxIrReg);
                             upDatas = new List<Dictionary<string, object>>();
                             upDatas.Add(Udata);
                             if (!simulate)
                             {
-                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref res6);
-                                res7.message = res6;
-                                res7.success = string.IsNullOrEmpty(res6.text);
+                                SoldeVex.PriveBex.Data.Element.InsertData.Instance.SaveTableData(tableName, upDatas, ActionSave.Save, forceAction, simulate, Token, ref msgTaxIrReg);
+                                resTaxIrReg.message = msgTaxIrReg;
+                                resTaxIrReg.success = string.IsNullOrEmpty(msgTaxIrReg.text);
                             }
 
                             //Jika success ke 4
-                            if (res.success && res3.success && res5.success && res7.success)
+                            if (resReg.success && resIrReg.success && resTaxReg.success && resTaxIrReg.success)
                             {
                                 var tempRowErr = new
                                 {
@@ -1146,7 +1146,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     COLUM1 = EmployeeID,
                                     STATUS = "Error",
                                     remarkMessageID = message.id,
-                                    textError = res.message.text + " # " + res3.message.text + " # " + res5.message.text + " # " + res7.message.text
+                                    textError = resReg.message.text + " # " + resIrReg.message.text + " # " + resTaxReg.message.text + " # " + resTaxIrReg.message.text
                                 };
                                 totalRowError++;
 
