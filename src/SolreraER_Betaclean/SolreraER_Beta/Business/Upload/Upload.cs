@@ -664,8 +664,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 if (valueFieldData == "" && item.FieldName != "CreateBy" && item.FieldName != "CreateDate" && item.FieldName != "ChangeBy" && item.FieldName != "ChangeDate")
                                 {
                                     msgid = "MDVAL23";
-                                    var rs4 = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
+                                    err = msgError.text.ToString();
                                     rslt = true;
                                     break;
                                 }
@@ -674,8 +674,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if (valueFieldData.Length != 8)
                                 { //'MDDATE'
-                                    var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                    err = msgError.text.ToString();
                                     msgid = "MDDATE";
                                     break;
                                 }
@@ -685,8 +685,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     int.TryParse(valueFieldData, out isDecDate);
                                     if (isDecDate == 0)
                                     { //'MDDATE'
-                                        var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                        err = rs4.text.ToString();
+                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                        err = msgError.text.ToString();
                                         msgid = "MDDATE";
                                         break;
                                     }
@@ -698,8 +698,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         int.TryParse(valueFieldData.Substring(4, 2), out month);
                                         if (month > 12)
                                         { //'MDDATE'
-                                            var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                            err = rs4.text.ToString();
+                                            var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                            err = msgError.text.ToString();
                                             msgid = "MDDATE";
                                             break;
                                         }
@@ -713,8 +713,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 {
                                                     if (day > 29)
                                                     { //'MDDATE'
-                                                        var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                                        err = rs4.text.ToString();
+                                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                        err = msgError.text.ToString();
                                                         msgid = "MDDATE";
                                                         break;
                                                     }
@@ -722,8 +722,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                             }
                                             else
                                             { //'MDDATE'
-                                                var rs4 = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                                err = rs4.text.ToString();
+                                                var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                err = msgError.text.ToString();
                                                 msgid = "MDDATE";
                                                 break;
                                             }
@@ -739,8 +739,8 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                 if ((valueFieldData).Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = msgError.text.ToString();
                                     break;
                                 }
                             }
@@ -750,15 +750,15 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 float.TryParse(valueFieldData, out AmountCek);
                                 if (AmountCek == 0)
                                 {//'MDCKFORMAT'
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2000");
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2000");
+                                    err = msgError.text.ToString();
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
                                 if ((valueFieldData).Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = msgError.text.ToString();
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
@@ -769,15 +769,15 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 int.TryParse(valueFieldData, out TimeCek);
                                 if (TimeCek == 0)
                                 {//'MDCKFORMAT'
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2359");
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2359");
+                                    err = msgError.text.ToString();
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
                                 if ((valueFieldData).Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = msgError.text.ToString();
                                     msgid = "MDCKLENGTH";
                                     break;
                                 }
@@ -786,8 +786,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if ((valueFieldData).Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var rs4 = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = rs4.text.ToString();
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    err = msgError.text.ToString();
                                     msgid = "MDCKLENGTH";
                                     break;
                                 }
@@ -809,19 +809,19 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                     if (withAuth != "")
                                     {
-                                        var rs5 = new SoldeVex.PriveBex.Business.AuthorizationObject.AuthObject();
-                                        var ems = rs5.ListEmpIDAuth(withAuth, UserData.Token);
-                                        if (ems.Count() == 0)
+                                        var authObject = new SoldeVex.PriveBex.Business.AuthorizationObject.AuthObject();
+                                        var listEmpAuth = authObject.ListEmpIDAuth(withAuth, UserData.Token);
+                                        if (listEmpAuth.Count() == 0)
                                         {//CONTINUE
                                         }
                                         else
                                         {
-                                            var empID = ems.FirstOrDefault()["EmployeeID"].ToString().Replace(" ", "");
+                                            var empID = listEmpAuth.FirstOrDefault()["EmployeeID"].ToString().Replace(" ", "");
 
                                             if (!empID.Contains(valueFieldData))
                                             {//'MDCKAUTHORIZATION'
-                                                var rs4 = GetMessage.GetMessageWithParam("MDCKAUTHORIZATION", UserData.LangId, item.FieldName + "$" + valueFieldData);
-                                                err = rs4.text.ToString();
+                                                var msgError = GetMessage.GetMessageWithParam("MDCKAUTHORIZATION", UserData.LangId, item.FieldName + "$" + valueFieldData);
+                                                err = msgError.text.ToString();
                                                 msgid = "MDCKAUTHORIZATION";
                                                 break;
                                             }
@@ -844,9 +844,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     {
                                         if (!FixedValue.Contains(valueFieldData + "="))
                                         {
-                                            var rs4 = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.FieldName);
+                                            var msgError = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.FieldName);
                                             msgid = "MDCKCOMBO";
-                                            err = rs4.text.ToString();
+                                            err = msgError.text.ToString();
                                             rslt = true;
                                             break;
                                         }
@@ -855,10 +855,10 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 if (!string.IsNullOrEmpty(item.TableRef))
                                 {
                                     var sDataTableStruc = db.GetTableStructure(item.TableRef).ToList();
-                                    var Tid = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
-                                    if (Tid.Count() > 0)
+                                    var valueFields = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
+                                    if (valueFields.Count() > 0)
                                     {
-                                        var cek_key_of_data = Tid.FirstOrDefault().FieldName;
+                                        var cek_key_of_data = valueFields.FirstOrDefault().FieldName;
                                         IEnumerable<Dictionary<string, string>> CheckValue = new List<Dictionary<string, string>>();
                                         var storeTable = item.TableRef;
                                         listFilter1.Clear();
@@ -875,10 +875,10 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 {
                                                     storeTable = sDataSource.FirstOrDefault()["TableName"].ToString();
                                                     sDataTableStruc = db.GetTableStructure(storeTable).ToList();
-                                                    Tid = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
-                                                    if (Tid.Count() > 0)
+                                                    valueFields = sDataTableStruc.Where(x => x.ValueField == "1").ToList();
+                                                    if (valueFields.Count() > 0)
                                                     {
-                                                        cek_key_of_data = Tid.FirstOrDefault().FieldName;
+                                                        cek_key_of_data = valueFields.FirstOrDefault().FieldName;
                                                     }
                                                 }
                                             }
@@ -894,8 +894,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         var listHasil = CheckValue.AsParallel().Where(data => data[cek_key_of_data].ToString() == valueFieldData).ToList();
                                         if (listHasil.Count() == 0)
                                         {
-                                            var rs4 = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.TableRef);
-                                            err = rs4.text.ToString();
+                                            var msgError = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.TableRef);
+                                            err = msgError.text.ToString();
                                             msgid = "MDCKCOMBO";
                                             break;
                                         }

@@ -71,11 +71,11 @@ namespace SoldeVex.PriveBex.Data.Element
         public IEnumerable<Dictionary<string, string>> GetStoreAuth(string storeName, string filter, string authObject, string token)
         {
             var rows = GetStore(storeName, filter, token);
-            var ems = new AuthObject().ListEmpIDAuth(authObject, token);
-            if (ems.Count() == 0)
+            var listEmpAuth = new AuthObject().ListEmpIDAuth(authObject, token);
+            if (listEmpAuth.Count() == 0)
                 return rows;
 
-            var empIDs = ems.FirstOrDefault()["EmployeeID"].ToString().Replace(" ", "").Split(',');
+            var empIDs = listEmpAuth.FirstOrDefault()["EmployeeID"].ToString().Replace(" ", "").Split(',');
             return rows.Where(x => !x.ContainsKey("EmployeeID") || empIDs.Contains(x["EmployeeID"])).ToList();
         }
     }
