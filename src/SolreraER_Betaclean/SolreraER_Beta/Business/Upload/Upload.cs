@@ -36,7 +36,7 @@ namespace SoldeVex.PriveBex.Business.Upload
             var errImport = string.Empty;
             string typeProcessError = string.Empty;
             var result = new SolreraResult();
-            var rest = new UploadResult();
+            var uploadResult = new UploadResult();
             result.success = true;
             var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             var rowNumber = 1;
@@ -50,13 +50,13 @@ namespace SoldeVex.PriveBex.Business.Upload
             string typeErrorAction = string.Empty;
             try
             {
-                var result1 = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
+                var excelData = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
                 if (!string.IsNullOrWhiteSpace(errImport))
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
                     throw (new Exception(errImport));
                 }
-                if (result1 == null)
+                if (excelData == null)
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
                 }
@@ -74,7 +74,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                         var statusPeriod = dtControlPeriod.FirstOrDefault()["Status"].ToString();
                         if (statusPeriod != "C")
                         {
-                            foreach (DataRow row in result1.Rows)
+                            foreach (DataRow row in excelData.Rows)
                             {
                                 var upDataAll = GetData.Instance.ExtractMDDataFromDataRow(tableName, row, upData, Udata);
 
@@ -127,7 +127,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                     if (!string.IsNullOrWhiteSpace(message.text))
                                     {
-                                        var tempRowErr = new
+                                        var resultRow = new
                                         {
                                             RecordKe = rowNumber,
                                             COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
@@ -138,13 +138,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         };
                                         totalRowError++;
 
-                                        arrTemp.Add(tempRowErr);
+                                        arrTemp.Add(resultRow);
                                         message.id = null;
                                         message.text = null;
                                     }
                                     else
                                     {
-                                        var tempRowErr = new
+                                        var resultRow = new
                                         {
                                             RecordKe = rowNumber,
                                             COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
@@ -155,14 +155,14 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         };
                                         totalRowComplete++;
 
-                                        arrTemp.Add(tempRowErr);
+                                        arrTemp.Add(resultRow);
                                     }
 
                                 }
                                 else
                                 {
 
-                                    var tempRowErr = new
+                                    var resultRow = new
                                     {
                                         RecordKe = rowNumber,
                                         COLUM1_GL_ACCOUNT = upDataFirst["GlAccount"].ToString(),
@@ -173,7 +173,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     };
                                     totalRowError++;
 
-                                    arrTemp.Add(tempRowErr);
+                                    arrTemp.Add(resultRow);
                                     message.id = null;
                                     message.text = null;
                                 }
@@ -211,12 +211,12 @@ namespace SoldeVex.PriveBex.Business.Upload
                     message = GetMessage.GetMessageWithParam(typeErrorAction, UserData.LangId, err);
                 }
             }
-            rest.data = arrTemp;
-            rest.totalError = totalRowError;
-            rest.totalSucces = totalRowComplete;
-            rest.totalWarning = totalRowWarning;
-            rest.message = message;
-            return rest;
+            uploadResult.data = arrTemp;
+            uploadResult.totalError = totalRowError;
+            uploadResult.totalSucces = totalRowComplete;
+            uploadResult.totalWarning = totalRowWarning;
+            uploadResult.message = message;
+            return uploadResult;
 
         }
 
@@ -226,7 +226,7 @@ namespace SoldeVex.PriveBex.Business.Upload
             ArrayList arrTemp = new ArrayList();
             var errImport = string.Empty;
             var result = new SolreraResult();
-            var rest = new UploadResult();
+            var uploadResult = new UploadResult();
             result.success = true;
             var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             var rowNumber = 1;
@@ -243,13 +243,13 @@ namespace SoldeVex.PriveBex.Business.Upload
             var errDetail = string.Empty;
             try
             {
-                var result1 = GetData.Instance.GetAllDataFromExcel(tmpFilePath, ref errImport);
+                var excelSheets = GetData.Instance.GetAllDataFromExcel(tmpFilePath, ref errImport);
                 if (!string.IsNullOrWhiteSpace(errImport))
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
                     throw (new Exception(errImport));
                 }
-                if (result1 == null)
+                if (excelSheets == null)
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
                 }
@@ -269,7 +269,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                     {
                         var rowJurnalHeader = 0;
                         var lastDocNo = 0;
-                        foreach (DataRow row in result1[0].Rows)
+                        foreach (DataRow row in excelSheets[0].Rows)
                         {
                             if (row["DocNo"].ToString() != "")
                             {
@@ -294,13 +294,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                             var docType = string.Empty;
                             var tableNameJurnalHeader = string.Empty;
                             var UploadDataResult = new List<Dictionary<string, object>>();
-                            var tableNameJurnalItem = result1[1].TableName.ToString();
+                            var tableNameJurnalItem = excelSheets[1].TableName.ToString();
                             decimal sumCredit = 0;
                             decimal sumDebet = 0;
                             decimal sumCreditCompCurr = 0;
                             decimal sumDebetCompCurr = 0;
 
-                            foreach (DataRow row in result1[1].Rows)
+                            foreach (DataRow row in excelSheets[1].Rows)
                             {
                                 if (row["DocNo"].ToString() != "")
                                 {
@@ -335,8 +335,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 sumCreditCompCurr = Convert.ToDecimal(sumCreditCompCurr) + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
                                                 sumDebetCompCurr = Convert.ToDecimal(sumDebetCompCurr) + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
 
-                                                tableNameJurnalHeader = result1[0].TableName.ToString();
-                                                foreach (DataRow row1 in result1[0].Rows)
+                                                tableNameJurnalHeader = excelSheets[0].TableName.ToString();
+                                                foreach (DataRow row1 in excelSheets[0].Rows)
                                                 {
                                                     if (row1["DocNo"].ToString() != "")
                                                     {
@@ -376,8 +376,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                             if (string.IsNullOrEmpty(errImport))
                             {
                                 typeErrorProcessShow = string.Empty;
-                                tableNameJurnalHeader = result1[0].TableName;
-                                foreach (DataRow row in result1[0].Rows)
+                                tableNameJurnalHeader = excelSheets[0].TableName;
+                                foreach (DataRow row in excelSheets[0].Rows)
                                 {
                                     if (row["DocNo"].ToString() != "")
                                     {
@@ -499,7 +499,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if (string.IsNullOrEmpty(errCompCurr) && err != "")
                                 {
-                                    var tempRowErr = new
+                                    var resultRow = new
                                     {
                                         RecordKe = rowNumber,
                                         COLUM1_GL_ACCOUNT = i,
@@ -510,13 +510,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     };
                                     totalRowError++;
 
-                                    arrTemp.Add(tempRowErr);
+                                    arrTemp.Add(resultRow);
                                     message.id = null;
                                     message.text = null;
                                 }
                                 else if (string.IsNullOrEmpty(err) && errCompCurr != "")
                                 {
-                                    var tempRowErr = new
+                                    var resultRow = new
                                     {
                                         RecordKe = rowNumber,
                                         COLUM1_GL_ACCOUNT = i,
@@ -527,13 +527,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     };
                                     totalRowError++;
 
-                                    arrTemp.Add(tempRowErr);
+                                    arrTemp.Add(resultRow);
                                     message.id = null;
                                     message.text = null;
                                 }
                                 else if (errCompCurr != "" && err != "")
                                 {
-                                    var tempRowErr = new
+                                    var resultRow = new
                                     {
                                         RecordKe = rowNumber,
                                         COLUM1_GL_ACCOUNT = i,
@@ -543,13 +543,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         textError = err + " & " + errCompCurr
                                     };
                                     totalRowError++;
-                                    arrTemp.Add(tempRowErr);
+                                    arrTemp.Add(resultRow);
                                     message.id = null;
                                     message.text = null;
                                 }
                                 else
                                 {
-                                    var tempRowErr = new
+                                    var resultRow = new
                                     {
                                         RecordKe = rowNumber,
                                         COLUM1_GL_ACCOUNT = i,
@@ -559,7 +559,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         textError = ""
                                     };
                                     totalRowComplete++;
-                                    arrTemp.Add(tempRowErr);
+                                    arrTemp.Add(resultRow);
                                 }
                             }
                             else
@@ -593,7 +593,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     typeErrorProcessER = typeErrorProcessShow + " & " + errDetail;
                                 }
 
-                                var tempRowErr = new
+                                var resultRow = new
                                 {
                                     RecordKe = rowNumber,
                                     COLUM1_GL_ACCOUNT = i,
@@ -604,7 +604,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 };
                                 totalRowError++;
 
-                                arrTemp.Add(tempRowErr);
+                                arrTemp.Add(resultRow);
                                 message.id = null;
                                 message.text = null;
                             }
@@ -632,12 +632,12 @@ namespace SoldeVex.PriveBex.Business.Upload
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
                 }
             }
-            rest.data = arrTemp;
-            rest.totalError = totalRowError;
-            rest.totalSucces = totalRowComplete;
-            rest.totalWarning = totalRowWarning;
-            rest.message = message;
-            return rest;
+            uploadResult.data = arrTemp;
+            uploadResult.totalError = totalRowError;
+            uploadResult.totalSucces = totalRowComplete;
+            uploadResult.totalWarning = totalRowWarning;
+            uploadResult.message = message;
+            return uploadResult;
 
         }
         public void CekStandardValidasiUploadJurnal(bool WithAuth, Dictionary<string, object> DataUpload, List<TableStructure> coloumns, UserData UserData, string TableName, IDatabase db, ref string err, ref string msgid)
@@ -921,7 +921,7 @@ namespace SoldeVex.PriveBex.Business.Upload
             var upDatas = new List<Dictionary<string, object>>();
             var errImport = string.Empty;
             var result = new SolreraResult();
-            var rest = new UploadResult();
+            var uploadResult = new UploadResult();
             result.success = true;
             var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             UserData UserData = UserData.GetByToken(Token);
@@ -936,7 +936,7 @@ namespace SoldeVex.PriveBex.Business.Upload
             {
                 SoldeVex.PriveBex.Business.PY.PY py = new SoldeVex.PriveBex.Business.PY.PY();
 
-                var result1 = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
+                var excelData = SoldeVex.PriveBex.Data.Element.GetData.Instance.GetDataFromExcel(tmpFilePath, ref errImport);
                 if (!string.IsNullOrWhiteSpace(errImport))
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, errImport);
@@ -946,24 +946,24 @@ namespace SoldeVex.PriveBex.Business.Upload
                 var coloumns = db.GetTableStructure("INITPAYCUM").ToList();
                 foreach (TableStructure item in coloumns)
                 {
-                    if (result1 != null && !result1.Columns.Contains(item.FieldName))
+                    if (excelData != null && !excelData.Columns.Contains(item.FieldName))
                     {
                         message = GetMessage.GetMessageWithParam("MDCKCOL", UserData.LangId, item.FieldName);
 
-                        rest.message = message;
+                        uploadResult.message = message;
 
                         throw (new Exception(message.text));
                     }
                 }
 
 
-                if (result1 == null)
+                if (excelData == null)
                 {
                     message = GetMessage.GetMessageWithParam("000005", UserData.LangId, "Unexpected File Format or Template.");
                 }
                 else
                 {
-                    foreach (DataRow row in result1.Rows)
+                    foreach (DataRow row in excelData.Rows)
                     {
                         var upDataAll = GetData.Instance.ExtractMDDataFromDataRow("INITPAYCUM", row, upData, Udata);
                         var upDataFirst = upDataAll.FirstOrDefault();
@@ -1125,7 +1125,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                             //Jika success ke 4
                             if (resReg.success && resIrReg.success && resTaxReg.success && resTaxIrReg.success)
                             {
-                                var tempRowErr = new
+                                var resultRow = new
                                 {
                                     RecordKe = excelSeq,
                                     COLUM1 = EmployeeID,
@@ -1135,12 +1135,12 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 };
                                 totalRowComplete++;
 
-                                arrTemp.Add(tempRowErr);
+                                arrTemp.Add(resultRow);
                             }
                             else
                             {
                                 //Kalau terjadi error salah satunya (Pertama)
-                                var tempRowErr = new
+                                var resultRow = new
                                 {
                                     RecordKe = excelSeq,
                                     COLUM1 = EmployeeID,
@@ -1150,7 +1150,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 };
                                 totalRowError++;
 
-                                arrTemp.Add(tempRowErr);
+                                arrTemp.Add(resultRow);
                             }
 
 
@@ -1159,7 +1159,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                         // kondisi awal kalau not null emolyee dan lastperiod
                         else
                         {
-                            var tempRowErr = new
+                            var resultRow = new
                             {
                                 RecordKe = "Record ke-" + excelSeq,
                                 COLUM1 = "Few fields are empty.",
@@ -1167,7 +1167,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                             };
                             totalRowError++;
 
-                            arrTemp.Add(tempRowErr);
+                            arrTemp.Add(resultRow);
 
                         }
 
@@ -1181,12 +1181,12 @@ namespace SoldeVex.PriveBex.Business.Upload
             {
                 message = GetMessage.GetMessageWithParam("000005", UserData.LangId, ex.Message);
             }
-            rest.data = arrTemp;
-            rest.totalError = totalRowError;
-            rest.totalSucces = totalRowComplete;
-            rest.totalWarning = totalRowWarning;
-            rest.message = message;
-            return rest;
+            uploadResult.data = arrTemp;
+            uploadResult.totalError = totalRowError;
+            uploadResult.totalSucces = totalRowComplete;
+            uploadResult.totalWarning = totalRowWarning;
+            uploadResult.message = message;
+            return uploadResult;
 
         }
     }
