@@ -35,14 +35,10 @@ namespace SoldeVex.PriveBex.Business.Upload
             var Udata = new Dictionary<string, object>();
             var errImport = string.Empty;
             string typeProcessError = string.Empty;
-            var result = new SolreraResult();
             var uploadResult = new UploadResult();
-            result.success = true;
             var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             var rowNumber = 1;
             UserData UserData = UserData.GetByToken(Token);
-            var message2 = new SolreraMessage();
-            var excelSeq = 1;
             var totalRowError = 0;
             var totalRowComplete = 0;
             var totalRowWarning = 0;
@@ -225,14 +221,10 @@ namespace SoldeVex.PriveBex.Business.Upload
             using var db = DatabaseFactory.Create();
             ArrayList arrTemp = new ArrayList();
             var errImport = string.Empty;
-            var result = new SolreraResult();
             var uploadResult = new UploadResult();
-            result.success = true;
-            var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             var rowNumber = 1;
             UserData UserData = UserData.GetByToken(Token);
             string err = "";
-            var message2 = new SolreraMessage();
             var totalRowError = 0;
             var totalRowComplete = 0;
             var totalRowWarning = 0;
@@ -289,12 +281,11 @@ namespace SoldeVex.PriveBex.Business.Upload
                             err = string.Empty;
                             var errCompCurr = string.Empty;
                             errDetail = string.Empty;
-                            var listFilterDy = new List<WhereClause>();
                             var docnoHeader = 0;
                             var docType = string.Empty;
                             var tableNameJurnalHeader = string.Empty;
                             var UploadDataResult = new List<Dictionary<string, object>>();
-                            var tableNameJurnalItem = excelSheets[1].TableName.ToString();
+                            var tableNameJurnalItem = excelSheets[1].TableName;
                             decimal sumCredit = 0;
                             decimal sumDebet = 0;
                             decimal sumCreditCompCurr = 0;
@@ -324,18 +315,17 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         {
                                             foreach (var itemUpload in upDataAll)
                                             {
-                                                var UploadData = itemUpload;
-                                                UploadData["DocNo"] = "";
-                                                UploadData["FlagCrud"] = "I";
+                                                itemUpload["DocNo"] = "";
+                                                itemUpload["FlagCrud"] = "I";
                                                 var objUploadData = new Dictionary<string, object>();
-                                                objUploadData.Add(tableNameJurnalItem, UploadData);
+                                                objUploadData.Add(tableNameJurnalItem, itemUpload);
                                                 UploadDataResult.Add(objUploadData);
-                                                sumCredit = Convert.ToDecimal(sumCredit) + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
-                                                sumDebet = Convert.ToDecimal(sumDebet) + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
-                                                sumCreditCompCurr = Convert.ToDecimal(sumCreditCompCurr) + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
-                                                sumDebetCompCurr = Convert.ToDecimal(sumDebetCompCurr) + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
+                                                sumCredit = sumCredit + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
+                                                sumDebet = sumDebet + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
+                                                sumCreditCompCurr = sumCreditCompCurr + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
+                                                sumDebetCompCurr = sumDebetCompCurr + Convert.ToDecimal(itemUpload["AmountDebetCompCurr"].ToString());
 
-                                                tableNameJurnalHeader = excelSheets[0].TableName.ToString();
+                                                tableNameJurnalHeader = excelSheets[0].TableName;
                                                 foreach (DataRow row1 in excelSheets[0].Rows)
                                                 {
                                                     if (row1["DocNo"].ToString() != "")
@@ -665,7 +655,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 {
                                     msgid = "MDVAL23";
                                     var msgError = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     rslt = true;
                                     break;
                                 }
@@ -675,7 +665,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 if (valueFieldData.Length != 8)
                                 { //'MDDATE'
                                     var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDDATE";
                                     break;
                                 }
@@ -686,7 +676,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     if (isDecDate == 0)
                                     { //'MDDATE'
                                         var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                        err = msgError.text.ToString();
+                                        err = msgError.text;
                                         msgid = "MDDATE";
                                         break;
                                     }
@@ -699,7 +689,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         if (month > 12)
                                         { //'MDDATE'
                                             var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                            err = msgError.text.ToString();
+                                            err = msgError.text;
                                             msgid = "MDDATE";
                                             break;
                                         }
@@ -714,7 +704,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                     if (day > 29)
                                                     { //'MDDATE'
                                                         var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                                        err = msgError.text.ToString();
+                                                        err = msgError.text;
                                                         msgid = "MDDATE";
                                                         break;
                                                     }
@@ -723,7 +713,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                             else
                                             { //'MDDATE'
                                                 var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
-                                                err = msgError.text.ToString();
+                                                err = msgError.text;
                                                 msgid = "MDDATE";
                                                 break;
                                             }
@@ -737,10 +727,10 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                 float.TryParse(valueFieldData, out AmountCek);
 
-                                if ((valueFieldData).Length > item.Length)
+                                if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
                                     var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     break;
                                 }
                             }
@@ -751,14 +741,14 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 if (AmountCek == 0)
                                 {//'MDCKFORMAT'
                                     var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2000");
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
-                                if ((valueFieldData).Length > item.Length)
+                                if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
                                     var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
@@ -770,24 +760,24 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 if (TimeCek == 0)
                                 {//'MDCKFORMAT'
                                     var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2359");
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
-                                if ((valueFieldData).Length > item.Length)
+                                if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
                                     var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDCKLENGTH";
                                     break;
                                 }
                             }
                             else
                             {
-                                if ((valueFieldData).Length > item.Length)
+                                if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
                                     var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
-                                    err = msgError.text.ToString();
+                                    err = msgError.text;
                                     msgid = "MDCKLENGTH";
                                     break;
                                 }
@@ -821,7 +811,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                             if (!empID.Contains(valueFieldData))
                                             {//'MDCKAUTHORIZATION'
                                                 var msgError = GetMessage.GetMessageWithParam("MDCKAUTHORIZATION", UserData.LangId, item.FieldName + "$" + valueFieldData);
-                                                err = msgError.text.ToString();
+                                                err = msgError.text;
                                                 msgid = "MDCKAUTHORIZATION";
                                                 break;
                                             }
@@ -846,7 +836,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         {
                                             var msgError = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.FieldName);
                                             msgid = "MDCKCOMBO";
-                                            err = msgError.text.ToString();
+                                            err = msgError.text;
                                             rslt = true;
                                             break;
                                         }
@@ -895,7 +885,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         if (listHasil.Count() == 0)
                                         {
                                             var msgError = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.TableRef);
-                                            err = msgError.text.ToString();
+                                            err = msgError.text;
                                             msgid = "MDCKCOMBO";
                                             break;
                                         }
@@ -920,14 +910,9 @@ namespace SoldeVex.PriveBex.Business.Upload
             var Udata = new Dictionary<string, object>();
             var upDatas = new List<Dictionary<string, object>>();
             var errImport = string.Empty;
-            var result = new SolreraResult();
             var uploadResult = new UploadResult();
-            result.success = true;
-            var effDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
             UserData UserData = UserData.GetByToken(Token);
             string createdat = DateConverter.Instance.DatetimeToDateStrDB14(DateTime.Today);
-            string err = "";
-            var message2 = new SolreraMessage();
             var excelSeq = 1;
             var totalRowError = 0;
             var totalRowComplete = 0;
