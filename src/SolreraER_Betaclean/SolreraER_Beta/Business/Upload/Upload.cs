@@ -105,12 +105,12 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         listFilter2.Add(new WhereClause() { FieldName = "GlAccount", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["GlAccount"].ToString() });
                                         listFilter2.Add(new WhereClause() { FieldName = "CostCenter", Operator = WhereClauseOperator.Equal, TargetValue = upDataFirst["CostCenter"].ToString() });
                                         var dtBalance = db.GetData("PTRFICOMPACCBALANCE", listFilter2).ToList();
-                                        var DelKey1 = new SolreraDataTable(db, "PTRFICOMPACCBALANCE");
-                                        DelKey1.FieldStructure = db.GetTableStructure("PTRFICOMPACCBALANCE").ToList();
+                                        var delTable = new SolreraDataTable(db, "PTRFICOMPACCBALANCE");
+                                        delTable.FieldStructure = db.GetTableStructure("PTRFICOMPACCBALANCE").ToList();
                                         if (dtBalance.Count() > 0)
                                         {
-                                            DelKey1.DeleteDataRows = dtBalance.ToList();
-                                            DelKey1.SaveNonCommit(Token);
+                                            delTable.DeleteDataRows = dtBalance.ToList();
+                                            delTable.SaveNonCommit(Token);
                                         }
                                     }
                                     
@@ -281,10 +281,10 @@ namespace SoldeVex.PriveBex.Business.Upload
                             err = string.Empty;
                             var errCompCurr = string.Empty;
                             errDetail = string.Empty;
-                            var docnoHeader = 0;
+                            var docNoRow = 0;
                             var docType = string.Empty;
                             var tableNameJurnalHeader = string.Empty;
-                            var UploadDataResult = new List<Dictionary<string, object>>();
+                            var UploadDataItems = new List<Dictionary<string, object>>();
                             var tableNameJurnalItem = excelSheets[1].TableName;
                             decimal sumCredit = 0;
                             decimal sumDebet = 0;
@@ -295,8 +295,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if (row["DocNo"].ToString() != "")
                                 {
-                                    docnoHeader = Convert.ToInt32(row["DocNo"].ToString());
-                                    if (docnoHeader == i)
+                                    docNoRow = Convert.ToInt32(row["DocNo"].ToString());
+                                    if (docNoRow == i)
                                     {
                                         var upData = new Dictionary<string, object>();
                                         var Udata = new Dictionary<string, object>();
@@ -319,7 +319,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 itemUpload["FlagCrud"] = "I";
                                                 var objUploadData = new Dictionary<string, object>();
                                                 objUploadData.Add(tableNameJurnalItem, itemUpload);
-                                                UploadDataResult.Add(objUploadData);
+                                                UploadDataItems.Add(objUploadData);
                                                 sumCredit = sumCredit + Convert.ToDecimal(itemUpload["AmountCredit"].ToString());
                                                 sumDebet = sumDebet + Convert.ToDecimal(itemUpload["AmountDebet"].ToString());
                                                 sumCreditCompCurr = sumCreditCompCurr + Convert.ToDecimal(itemUpload["AmountCreditCompCurr"].ToString());
@@ -330,8 +330,8 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 {
                                                     if (row1["DocNo"].ToString() != "")
                                                     {
-                                                        docnoHeader = Convert.ToInt32(row1["DocNo"].ToString());
-                                                        if (docnoHeader == i)
+                                                        docNoRow = Convert.ToInt32(row1["DocNo"].ToString());
+                                                        if (docNoRow == i)
                                                         {
                                                             if (row1["FiscalYear"].ToString() + row1["FiscalPeriod"].ToString() != itemUpload["FiscalYear"].ToString() + itemUpload["FiscalPeriod"].ToString())
                                                             {
@@ -371,9 +371,9 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 {
                                     if (row["DocNo"].ToString() != "")
                                     {
-                                        docnoHeader = Convert.ToInt32(row["DocNo"].ToString());
+                                        docNoRow = Convert.ToInt32(row["DocNo"].ToString());
                                         docType = row["DocType"].ToString();
-                                        if (docnoHeader == i)
+                                        if (docNoRow == i)
                                         {
                                             var upData = new Dictionary<string, object>();
                                             var Udata = new Dictionary<string, object>();
@@ -428,7 +428,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                                     var sysCore = new SoldeVex.PriveBex.Business.Finance.SysCore();
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
-                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
+                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataItems, ActionSave.Save, false, false, Token, ref keyValue, ref msg,"WinSvc");
                                                                     if (!string.IsNullOrEmpty(msg.text))
                                                                         err = tableName + " - " + msg.text;
                                                                 }
@@ -457,7 +457,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                                     var sysCore = new SoldeVex.PriveBex.Business.Finance.SysCore();
                                                                     var msg = new SoldeVex.PriveBex.Core.Application.Message.SolreraMessage();
                                                                     string keyValue = "";
-                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataResult, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
+                                                                    sysCore.SaveDocument("FIN", docType, upDataAll, UploadDataItems, ActionSave.Save, false, false, Token, ref keyValue, ref msg, "WinSvc");
                                                                     if (!string.IsNullOrEmpty(msg.text))
                                                                         err = tableName + " - " + msg.text;
                                                                 }
@@ -632,7 +632,7 @@ namespace SoldeVex.PriveBex.Business.Upload
         }
         public void CekStandardValidasiUploadJurnal(bool WithAuth, Dictionary<string, object> DataUpload, List<TableStructure> coloumns, UserData UserData, string TableName, IDatabase db, ref string err, ref string msgid)
         {
-            var rslt = false;
+            var isError = false;
             msgid = "";
             string withAuth = "";
             err = "";
@@ -641,7 +641,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                 foreach (var item in coloumns)
                 {
 
-                    if (!rslt)
+                    if (!isError)
                     {
                         var fs = item.FieldName;
                         if (DataUpload.ContainsKey(item.FieldName))
@@ -656,7 +656,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     msgid = "MDVAL23";
                                     var msgError = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
                                     err = msgError.text;
-                                    rslt = true;
+                                    isError = true;
                                     break;
                                 }
                             }
@@ -837,7 +837,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                             var msgError = GetMessage.GetMessageWithParam("MDCKCOMBO", UserData.LangId, valueFieldData + " $" + item.FieldName);
                                             msgid = "MDCKCOMBO";
                                             err = msgError.text;
-                                            rslt = true;
+                                            isError = true;
                                             break;
                                         }
                                     }
@@ -977,12 +977,12 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 listFilter.Add(new WhereClause() { FieldName = "RunPeriodMonth", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(4,2) });
                                 listFilter.Add(new WhereClause() { FieldName = "RunPeriodYear", Operator = WhereClauseOperator.Equal, TargetValue = LastPeriod.Substring(0, 4) });
                                 var dtCumulation = db.GetData("PHRPYTR0301CUM", listFilter).ToList();
-                                var DelKey1 = new SolreraDataTable(db, "PHRPYTR0301CUM");
-                                DelKey1.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
+                                var delTable = new SolreraDataTable(db, "PHRPYTR0301CUM");
+                                delTable.FieldStructure = db.GetTableStructure("PHRPYTR0301CUM").ToList();
                                 if (dtCumulation.Count() > 0)
                                 {
-                                    DelKey1.DeleteDataRows = dtCumulation.ToList();
-                                    DelKey1.SaveNonCommit(Token);
+                                    delTable.DeleteDataRows = dtCumulation.ToList();
+                                    delTable.SaveNonCommit(Token);
                                 }
                             }
 
