@@ -643,18 +643,17 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                     if (!isError)
                     {
-                        var fs = item.FieldName;
                         if (DataUpload.ContainsKey(item.FieldName))
                         {
 
-                            var valueFieldData = DataUpload[fs].ToString();
+                            var valueFieldData = DataUpload[item.FieldName].ToString();
                             string formatRef = item.FormatRef;
                             if (item.IsPrimaryKey || !item.AllowNull || item.IsRequired)
                             {
                                 if (valueFieldData == "" && item.FieldName != "CreateBy" && item.FieldName != "CreateDate" && item.FieldName != "ChangeBy" && item.FieldName != "ChangeDate")
                                 {
                                     msgid = "MDVAL23";
-                                    var msgError = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, fs);
+                                    var msgError = GetMessage.GetMessageWithParam("MDVAL23", UserData.LangId, item.FieldName);
                                     err = msgError.text;
                                     isError = true;
                                     break;
@@ -664,7 +663,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if (valueFieldData.Length != 8)
                                 { //'MDDATE'
-                                    var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                    var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, item.FieldName);
                                     err = msgError.text;
                                     msgid = "MDDATE";
                                     break;
@@ -675,7 +674,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     int.TryParse(valueFieldData, out isDecDate);
                                     if (isDecDate == 0)
                                     { //'MDDATE'
-                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, item.FieldName);
                                         err = msgError.text;
                                         msgid = "MDDATE";
                                         break;
@@ -688,7 +687,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         int.TryParse(valueFieldData.Substring(4, 2), out month);
                                         if (month > 12)
                                         { //'MDDATE'
-                                            var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                            var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, item.FieldName);
                                             err = msgError.text;
                                             msgid = "MDDATE";
                                             break;
@@ -703,7 +702,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                                 {
                                                     if (day > 29)
                                                     { //'MDDATE'
-                                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                        var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, item.FieldName);
                                                         err = msgError.text;
                                                         msgid = "MDDATE";
                                                         break;
@@ -712,7 +711,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                             }
                                             else
                                             { //'MDDATE'
-                                                var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, fs);
+                                                var msgError = GetMessage.GetMessageWithParam("MDDATE", UserData.LangId, item.FieldName);
                                                 err = msgError.text;
                                                 msgid = "MDDATE";
                                                 break;
@@ -729,7 +728,7 @@ namespace SoldeVex.PriveBex.Business.Upload
 
                                 if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, item.FieldName + "$" + item.Length);
                                     err = msgError.text;
                                     break;
                                 }
@@ -740,14 +739,14 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 float.TryParse(valueFieldData, out AmountCek);
                                 if (AmountCek == 0)
                                 {//'MDCKFORMAT'
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2000");
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, item.FieldName + "$ 2000");
                                     err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
                                 if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, item.FieldName + "$" + item.Length);
                                     err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
@@ -759,14 +758,14 @@ namespace SoldeVex.PriveBex.Business.Upload
                                 int.TryParse(valueFieldData, out TimeCek);
                                 if (TimeCek == 0)
                                 {//'MDCKFORMAT'
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, fs + "$ 2359");
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKFORMAT", UserData.LangId, item.FieldName + "$ 2359");
                                     err = msgError.text;
                                     msgid = "MDCKFORMAT";
                                     break;
                                 }
                                 if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, item.FieldName + "$" + item.Length);
                                     err = msgError.text;
                                     msgid = "MDCKLENGTH";
                                     break;
@@ -776,7 +775,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                             {
                                 if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
-                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, fs + "$" + item.Length);
+                                    var msgError = GetMessage.GetMessageWithParam("MDCKLENGTH", UserData.LangId, item.FieldName + "$" + item.Length);
                                     err = msgError.text;
                                     msgid = "MDCKLENGTH";
                                     break;
