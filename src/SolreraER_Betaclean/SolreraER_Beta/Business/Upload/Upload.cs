@@ -634,7 +634,7 @@ namespace SoldeVex.PriveBex.Business.Upload
         {
             var isError = false;
             msgid = "";
-            string withAuth = "";
+            string authObjectName = "";
             err = "";
             try
             {
@@ -793,13 +793,13 @@ namespace SoldeVex.PriveBex.Business.Upload
                                     var tbl = db.GetData("PCMEPGENPARAM", listFilter);
                                     if (tbl.Count() > 0)
                                     {
-                                        withAuth = tbl.FirstOrDefault()["Value1"].ToString();
+                                        authObjectName = tbl.FirstOrDefault()["Value1"].ToString();
                                     }
 
-                                    if (withAuth != "")
+                                    if (authObjectName != "")
                                     {
                                         var authObject = new SoldeVex.PriveBex.Business.AuthorizationObject.AuthObject();
-                                        var listEmpAuth = authObject.ListEmpIDAuth(withAuth, UserData.Token);
+                                        var listEmpAuth = authObject.ListEmpIDAuth(authObjectName, UserData.Token);
                                         if (listEmpAuth.Count() == 0)
                                         {//CONTINUE
                                         }
@@ -874,7 +874,7 @@ namespace SoldeVex.PriveBex.Business.Upload
                                         }
                                         if (WithAuth)
                                         {
-                                            CheckValue = GetData.Instance.GetStoreAuth(storeTable, "", withAuth, UserData.Token);
+                                            CheckValue = GetData.Instance.GetStoreAuth(storeTable, "", authObjectName, UserData.Token);
                                         }
                                         else
                                         {
