@@ -722,9 +722,6 @@ namespace SoldeVex.PriveBex.Business.Upload
                             }
                             else if (formatRef == "amount" && !string.IsNullOrEmpty(valueFieldData))
                             {
-                                float AmountCek = 0;
-
-                                float.TryParse(valueFieldData, out AmountCek);
 
                                 if (valueFieldData.Length > item.Length)
                                 {//'MDCKLENGTH' ckecklengthcolom
